@@ -1,0 +1,34 @@
+/*
+ * Reuses SimpleAlert as a quit prompt one depth above other alerts. Its first button quits the
+ * application, and an optional third button cancels.
+ */
+using mygui2;
+using UnityEngine;
+namespace BaseLoader
+{
+	class QuitGamePanel : SimpleAlert
+	{
+		public void Show(string desc, bool cancelable)
+		{
+			_depth = 8001;
+
+			txt_desc = desc;
+			AutoHide = false;
+
+			txt1 = LocalLang.GetLang("btn_quit_game");
+			fn1 = Application.Quit;
+
+			if (cancelable) {
+				txt3 = LocalLang.GetLang("btn_cancel");
+				fn3 = PlayHide;
+			}
+
+			Show();
+		}
+
+		public override bool OnPressBack()
+		{
+			return true;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+/*
+ * Declares TileUtils, a class with no fields or methods.
+ */
+using UnityEngine;
+
+public class TileUtils
+{
+}
