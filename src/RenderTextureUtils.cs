@@ -34,7 +34,7 @@ public static class RenderTextureUtils {
         return RenderTextureFormat.Default; // fallback
     }
     
-    public static RenderTexture Create(string name, int width, int height, bool truecolor,  float scale, bool pow_of_two) {
+    public static RenderTexture Create(string name, int width, int height, bool truecolor = false,  float scale = 1f, bool pow_of_two = false, bool useMipMap = false) {
         if(!SystemInfo.supportsRenderTextures) return null;
         
         if(pow_of_two) {
@@ -52,7 +52,7 @@ public static class RenderTextureUtils {
         RenderTextureFormat fmt = GetSupportedFormat(truecolor);
         RenderTexture rt = new RenderTexture(width, height, depth, fmt);
         rt.name = name;
-        rt.generateMips = false;
+        rt.generateMips = useMipMap;
 		return rt;
     }
 }

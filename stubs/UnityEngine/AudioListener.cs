@@ -1,0 +1,10 @@
+/*
+ * Stand-in for the engine's AudioListener: the ears in the scene that sounds are heard from.
+ */
+
+namespace UnityEngine
+{
+    public partial class AudioListener : Behaviour
+    {
+    }
+}

@@ -1,0 +1,16 @@
+/*
+ * Stand-in for the engine's CharacterInfo (old generation, with `width` as the advance): the
+ * metrics of one glyph of a font.
+ */
+
+namespace UnityEngine
+{
+    public partial struct CharacterInfo
+    {
+        /// <summary>The character.</summary>
+        public int index;
+
+        /// <summary>Horizontal advance in pixels.</summary>
+        public float width;
+    }
+}

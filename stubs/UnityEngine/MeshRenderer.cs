@@ -1,0 +1,10 @@
+/*
+ * Stand-in for the engine's MeshRenderer: the renderer that draws its object's MeshFilter mesh.
+ */
+
+namespace UnityEngine
+{
+    public partial class MeshRenderer : Renderer
+    {
+    }
+}

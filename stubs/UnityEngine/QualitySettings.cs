@@ -1,0 +1,16 @@
+/*
+ * Stand-in for the engine's QualitySettings: the current level among the stock six quality levels
+ * (0 Fastest to 5 Fantastic), starting at Good.
+ */
+
+namespace UnityEngine
+{
+    public partial class QualitySettings
+    {
+        static int s_Level = 3;
+
+        public static int GetQualityLevel() { return s_Level; }
+
+        public static void SetQualityLevel(int index) { s_Level = Mathf.Clamp(index, 0, 5); }
+    }
+}

@@ -1,0 +1,12 @@
+/*
+ * Stand-in for the engine's SkinnedMeshRenderer: a renderer that draws its own mesh, deformed by
+ * bones.
+ */
+
+namespace UnityEngine
+{
+    public partial class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh { get; set; }
+    }
+}
