@@ -1,0 +1,10 @@
+/*
+ * How a target reacts to a skill's hit.
+ */
+namespace BuildDefine
+{
+    public enum WoundType
+    {
+        Body,
+    }
+}

@@ -1,0 +1,7 @@
+/*
+ * Character profession, stored as an int in the server's role info.
+ */
+public enum ProfType
+{
+    dianqiuswordsman,
+}

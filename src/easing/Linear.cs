@@ -1,0 +1,19 @@
+/*
+ * Linear easing: constant speed from b to b+c; every direction is the same line.
+ */
+namespace easing {
+    public class Linear {
+        public static float easeNone (float t, float b, float c, float d) {
+            return c*t/d + b;
+        }
+        public static float easeIn (float t, float b, float c, float d) {
+            return c*t/d + b;
+        }
+        public static float easeOut (float t, float b, float c, float d) {
+            return c*t/d + b;
+        }
+        public static float easeInOut (float t, float b, float c, float d) {
+            return c*t/d + b;
+        }
+    }
+}

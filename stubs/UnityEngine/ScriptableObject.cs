@@ -1,0 +1,9 @@
+/*
+ * Stand-in for the engine's ScriptableObject: the base of data assets that live outside scenes.
+ */
+namespace UnityEngine
+{
+    public partial class ScriptableObject : Object
+    {
+    }
+}
