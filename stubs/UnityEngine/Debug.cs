@@ -6,21 +6,21 @@ using System;
 
 namespace UnityEngine
 {
-    public static class Debug
+    public static partial class Debug
     {
-        public static void Log(object message)
+        private static readonly object s_Lock = new object();
+
+        private static void Write(string prefix, object message)
         {
-            Console.WriteLine(message);
+            lock (s_Lock) Console.WriteLine(prefix + message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine(message);
-        }
+        public static void Log(object message) { Write("", message); }
 
-        public static void LogError(object message)
-        {
-            Console.WriteLine(message);
-        }
+        public static void LogWarning(object message) { Write("Warning: ", message); }
+
+        public static void LogError(object message) { Write("Error: ", message); }
+
+        public static void LogException(Exception exception) { Write("Exception: ", exception); }
     }
 }

@@ -1,0 +1,15 @@
+/*
+ * Stand-in for the engine's Texture: an image with a size; nothing is drawn.
+ */
+namespace UnityEngine
+{
+    public partial class Texture : Object
+    {
+        protected int m_Width;
+        protected int m_Height;
+
+        public virtual int width { get { return m_Width; } set { m_Width = value; } }
+
+        public virtual int height { get { return m_Height; } set { m_Height = value; } }
+    }
+}
