@@ -1,0 +1,32 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[Collection("PlayerLoop")]
+public class LangTest
+{
+    [Fact]
+    public void LoadedStringsFormatAndMissingIdsShowBraced()
+    {
+        Lang.LoadString("lt_hello = Hi {0}\n# note\nlt_two=A\\nB\nlt_bad=x {1}");
+        Assert.Equal("Hi Tom", Lang.GetString("lt_hello", "Tom"));
+        Assert.Equal("A\nB", Lang.GetString("lt_two"));
+        Assert.Equal("{lt_none}", Lang.GetString("lt_none"));
+        Assert.Equal('{', Lang.FirstChar("lt_none"));
+        Assert.Equal("{lt_bad}", Lang.GetString("lt_bad", 1));
+        Assert.Contains(MyExpception.ErrorList, s => s.Contains("lost id:lt_bad"));
+    }
+
+    [Fact]
+    public void NumbersFollowTheBuildLanguage()
+    {
+        string dir = Path.Combine(Path.GetTempPath(), "own2_lang_" + Path.GetRandomFileName());
+        Directory.CreateDirectory(dir);
+        File.WriteAllText(Path.Combine(dir, "builder_config.txt"), "lang_id=tw\nly_name=kl\nlocal_version=2.0.1\nis_shenhe=1\n");
+        Application.Configure(dir, dir, Path.Combine(dir, "data"), Path.Combine(dir, "cache"));
+        Assert.Equal("2.0.1_kl", BuilderConfig.GetVersionAndLianYun());
+        Assert.Equal(1, BuilderConfig.is_shenhe);
+        Assert.Equal("叁", Lang.ChineseNum(3));
+        Assert.Equal("?", Lang.ChineseNum(10));
+    }
+}
