@@ -16,6 +16,9 @@ namespace UnityEngine
         /// <summary>Set by Application.Quit; the host ends the loop after the frame.</summary>
         public static bool QuitRequested { get; internal set; }
 
+        /// <summary>Host entry: the scene's root objects, in creation order.</summary>
+        public static GameObject[] SceneRoots() { return GameObject.s_Roots.ToArray(); }
+
         internal static void Register(Behaviour b) { s_Behaviours.Add(b); }
 
         internal static void Unregister(Behaviour b) { s_Behaviours.Remove(b); }
