@@ -573,7 +573,7 @@ public class LoginModel:Model
 			PrintStruct(kv.Value);
 		}
 		byte[] buffer = ms.GetBuffer();
-		byte[] gzipdata = ZipUtils.DecompressFast(buffer);
+		byte[] gzipdata = ZipUtils.Compress(buffer);
 		File.WriteAllBytes(path,gzipdata);
 	}
 	

@@ -117,6 +117,10 @@ public class ResPack {
 		}
 	}
 
+	public System.Collections.IEnumerator CheckLoad() {
+		while (!IsDone) yield return null;
+	}
+
 	bool CheckDone() {
 		if (!DownloadHelper.IsAllDone(_items)) return false;
 		if (!DownloadHelper.IsAllDone(_prefab_bundles)) return false;

@@ -131,7 +131,7 @@ public class WWWLoaderEx : IProgress
     }
 
 
-    public WWWLoaderEx(string url, int total_size, string backup_ip)
+    public WWWLoaderEx(string url, int total_size = 0, string backup_ip = null)
     {
         Init(url, backup_ip, total_size, null, true);
     }

@@ -153,9 +153,9 @@ namespace resource
             return bundle;
         }
 
-        public static T GetBundle<T>(string config, bool is_fastest = false) where T : BaseBundle
+        public static T GetBundle<T>(string config, bool is_high_pri = false) where T : BaseBundle
         {
-            return GetBundle(config, is_fastest, typeof(T)) as T;
+            return GetBundle(config, is_high_pri, typeof(T)) as T;
         }
 
         public static void DumpBundles(StringBuilder sb, string prefix)

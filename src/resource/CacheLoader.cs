@@ -156,7 +156,7 @@ namespace resource
 						if (loader.HasError) {
 							_last_error = loader.DetailError;
 							if(report_error_num-- > 0) {
-								mygui.BaseMM.report.ReportPhase(GamePhase.Check_Lost_Res, "error: " + _last_error);
+								BaseMM.report.ReportPhase(GamePhase.Check_Lost_Res, "error: " + _last_error);
 							}
 							Log.LogError ("LoadUpdate error, error:{0}", _last_error);
 						} else {
@@ -165,7 +165,7 @@ namespace resource
 							if (!ret) {
 								_last_error = "UpdateToCache failed:" + CacheManager.UpdateToCache_Error;
 								if(report_error_num-- > 0) {
-									mygui.BaseMM.report.ReportPhase(GamePhase.Check_Lost_Res, "error: " + _last_error);
+									BaseMM.report.ReportPhase(GamePhase.Check_Lost_Res, "error: " + _last_error);
 								}
 							}
 						}
@@ -192,7 +192,7 @@ namespace resource
 					                             _loaded_num, _lost_num,
 					                             _loaded_size, _lost_size);
 					Log.LogInfo("Load2Cache, {0}", state);
-					mygui.BaseMM.report.ReportPhase(GamePhase.Check_Lost_Res, "state: " + state);
+					BaseMM.report.ReportPhase(GamePhase.Check_Lost_Res, "state: " + state);
 				}
 
 				// has_working is false only when every slot is empty and FileIter had nothing left

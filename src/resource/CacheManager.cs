@@ -230,7 +230,7 @@ namespace resource
 				try {
 					File.WriteAllBytes (fname, bytes);
 				} catch (Exception ex) {
-					mygui.BaseMM.big_loading.SetErrorTitle(ex.Message);
+					BaseMM.big_loading.SetErrorTitle(ex.Message);
 					UpdateToCache_Error = string.Format ("WriteAllBytes failed. rel_pathname:{0} msg:{1}", rel_pathname, ex.Message);
 					if (ex is IOException) {
 						IOExceptionError = ex.Message;

@@ -130,7 +130,7 @@ namespace resource
                 , LastErrorMsg) : "";
         }
 
-        public static DownloadItem GetDownload(string name, bool is_fastest = false)
+        public static DownloadItem GetDownload(string name, bool is_high_pri = false)
         {
             DownloadItem item = null;
             var info = FileManager.FindFileInfo(name);
@@ -171,7 +171,7 @@ namespace resource
                 {
                     NameList.Add(info.rel_pathname);
 
-                    item = new DownloadItem(info,is_fastest);
+                    item = new DownloadItem(info,is_high_pri);
                     _cache.Add(info.rel_pathname, item);
                     newItemsThisFrame++;
                 }

@@ -181,7 +181,7 @@ namespace resource
 
 		public static bool DumpUnDone = false;
 
-		public static byte[] ReadAllBytes(string url, string rel_pathname, bool raise_error)
+		public static byte[] ReadAllBytes(string url, string rel_pathname, bool from_url)
 		{
 			string fname = null;
 			byte[] ret = null;
@@ -202,7 +202,7 @@ namespace resource
 			}
 
 			// URLs with any other scheme also reach here with ret null.
-			if(raise_error && ret == null)
+			if(from_url && ret == null)
 			{
 				Log.LogError("ReadAllBytes 失败, 未知的 url:{0}, fname:{1}", url, fname);
 			}
