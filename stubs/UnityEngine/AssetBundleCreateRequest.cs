@@ -1,0 +1,10 @@
+/*
+ * Stand-in for the engine's AssetBundleCreateRequest: the result of AssetBundle.CreateFromMemory.
+ */
+namespace UnityEngine
+{
+    public partial class AssetBundleCreateRequest : AsyncOperation
+    {
+        public AssetBundle assetBundle { get; internal set; }
+    }
+}

@@ -1,0 +1,10 @@
+/*
+ * Stand-in for the engine's AssetBundleRequest: the result of AssetBundle.LoadAsync.
+ */
+namespace UnityEngine
+{
+    public partial class AssetBundleRequest : AsyncOperation
+    {
+        public Object asset { get; internal set; }
+    }
+}
