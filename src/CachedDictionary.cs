@@ -43,7 +43,8 @@ public class CachedDictionary<K, V>
     public void Add(K key, V value)
     {
         _dict[key] = value;
-        Use(key);
+        _order.Remove(key);
+        _order.Add(key);
         Trim();
     }
 
