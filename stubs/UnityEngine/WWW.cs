@@ -1,9 +1,11 @@
 /*
  * Stand-in for the engine's WWW: one HTTP request (GET, or POST when there is body data) or one
- * file:// read, run in the background through HttpClient. The caller polls isDone; error holds
+ * file:// read, run in the background through HttpClient. The caller polls isDone, or yields the
+ * WWW from a coroutine: as an IEnumerator it keeps waiting until done. error holds
  * "<status code> <reason>" for an HTTP failure, or the failure message.
  */
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
@@ -12,7 +14,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    public partial class WWW : IDisposable
+    public partial class WWW : IDisposable, IEnumerator
     {
         static readonly HttpClient s_client = new HttpClient();
 
@@ -145,6 +147,10 @@ namespace UnityEngine
             }
             _is_done = true;
         }
+
+        object IEnumerator.Current { get { return null; } }
+        bool IEnumerator.MoveNext() { return !_is_done; }
+        void IEnumerator.Reset() { }
 
         /// <summary>
         /// Cancels a request still running.
