@@ -11,6 +11,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using mygui2;
 
 public class BroadCastPanel : MyPanel2
 {

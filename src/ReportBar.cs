@@ -4,6 +4,7 @@
  */
 using UnityEngine;
 using UnityEngine.EventSystems;
+using mygui2;
 
 
 class ReportBar : MyPanel2

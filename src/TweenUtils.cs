@@ -113,7 +113,7 @@ public static class TweenUtils
         return useRealTime ? Time.realtimeSinceStartup : Time.time;
     }
 
-    public static float GetRate( float time_start, bool useRealTime, float duration, easing.EaseFunc func ) {
+    public static float GetRate( float time_start, bool useRealTime, float duration, easing.EaseFunc func = null ) {
         // Progress is elapsed time over duration, clamped to 0..1; duration 2 with 0.5 s elapsed
         // gives 0.25. The easing function is called with start 0, change 1 and total 1, which maps
         // linear progress to eased progress; a null func keeps it linear. Callers stop when the

@@ -10,7 +10,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using mygui2;
-using mygui_ext = mygui2.mygui_ext;
 
 public static class UISoundHelper
 {
