@@ -1,0 +1,7 @@
+/*
+ * A UI component that takes its resources (by the ids it holds) from a resource loader.
+ */
+public interface IResourceOwner
+{
+    void LoadResource(IResourceLoader loader);
+}

@@ -1,0 +1,7 @@
+/*
+ * A component that holds the text of its UI element.
+ */
+public interface ITextOwner
+{
+    string text { get; set; }
+}
