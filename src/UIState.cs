@@ -55,7 +55,7 @@ public class UIState : MonoBehaviour
             if (s != null && (s.ignoreLayout || s.useContentSize == UseContentSize.Tmp)) continue;
             if (with_children && s != null) s.RebuildSelfLayout(true);
             var b = ugui_ext.CalculateRelativeRectTransformBounds(rt, c);
-            size = Vector2.Max(size, new Vector2(b.max.x - rt.rect.xMin, b.max.y - rt.rect.yMin));
+            size = new Vector2(Mathf.Max(size.x, b.max.x - rt.rect.xMin), Mathf.Max(size.y, b.max.y - rt.rect.yMin));
         }
         if (size == Vector2.zero)
         {

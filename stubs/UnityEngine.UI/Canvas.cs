@@ -90,8 +90,8 @@ namespace UnityEngine
                 {
                     var corner = new Vector3(i < 2 ? r.xMin : r.xMax, i % 2 == 0 ? r.yMin : r.yMax, 0);
                     var p = WorldToLocal(root, rt.localToWorldMatrix.MultiplyPoint3x4(corner));
-                    min = Vector3.Min(min, p);
-                    max = Vector3.Max(max, p);
+                    min = new Vector3(Mathf.Min(min.x, p.x), Mathf.Min(min.y, p.y), Mathf.Min(min.z, p.z));
+                    max = new Vector3(Mathf.Max(max.x, p.x), Mathf.Max(max.y, p.y), Mathf.Max(max.z, p.z));
                 }
             }
             return new Bounds((min + max) * 0.5f, max - min);

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public static class ugui_ext
     {
-        static readonly Color GRAY = new Color(0.5f, 0.5f, 0.5f, 1f);
+        const float GRAY = 0.5f;
         /// <summary>
         /// Colour of each greyed graphic before it was greyed.
         /// </summary>
@@ -44,7 +44,8 @@ namespace UnityEngine
             if (value)
             {
                 s_gray.Add(g, g.color);
-                g.color = g.color * GRAY;
+                var c = g.color;
+                g.color = new Color(c.r * GRAY, c.g * GRAY, c.b * GRAY, c.a);
             }
             else
             {
