@@ -88,20 +88,19 @@ namespace UnityEngine.EventSystems
         public static readonly EventFunction<IPointerUpHandler> pointerUpHandler = (h, e) => h.OnPointerUp((PointerEventData)e);
         public static readonly EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
 
-        static readonly List<MonoBehaviour> s_comps = new List<MonoBehaviour>();
-
         /// <summary>
         /// Runs the function on every enabled handler of type T on target; true if there was one.
         /// </summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
-            var handlers = new List<T>();
-            target.GetComponentsInChildren(true, s_comps);
-            foreach (var c in s_comps)
-                if (c.gameObject == target && c is T && c.enabled) handlers.Add((T)(object)c);
-            s_comps.Clear();
-            foreach (var h in handlers) functor(h, eventData);
-            return handlers.Count > 0;
+            bool found = false;
+            foreach (var c in target.GetComponents<MonoBehaviour>())
+            {
+                if (!(c is T) || !c.enabled) continue;
+                functor((T)(object)c, eventData);
+                found = true;
+            }
+            return found;
         }
 
         /// <summary>
