@@ -5,7 +5,6 @@
  * texture follows the shape. SetValues must run before the first rebuild.
  */
 using UnityEngine.UI;
-using UnityEngine.Rendering;
 
 namespace UnityEngine.UI
 {
