@@ -168,7 +168,7 @@ public static class AnimUtils
     /// Stretches the default clip over duration seconds, timed from the first frame the coroutine
     /// runs. For example, a 1-second clip with a duration of 2 plays at half speed.
     /// </summary>
-    public static IEnumerator PlayAnim(Animation anim, float duration, Action callback)
+    public static IEnumerator PlayAnim(this Animation anim, float duration, Action callback)
     {
         var go = anim.gameObject;
         var clip = anim.clip;

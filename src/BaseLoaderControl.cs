@@ -1,4 +1,3 @@
-using CodeStage.AntiCheat.ObscuredTypes;
 using mygui2;
 using resource;
 using System;
@@ -40,7 +39,7 @@ public class BaseLoaderControl : Control
 		}
 	}
 	// 重启游戏
-	public void Restart(RestartType type, bool is_from_sdk)
+	public void Restart(RestartType type, bool is_from_sdk = false)
 	{
 		if (!_is_run_plugin && type != RestartType.ChangeAccount)
 		{

@@ -8,6 +8,7 @@ using System;
 using UnityEngine;
 using mygui2;
 using loading;
+using resource;
 using System.Collections.Generic;
 using System.Reflection;
 

@@ -1,8 +1,8 @@
 /*
  * App-level settings behind App.config: texture quality, the preview version and debug switches,
  * stored under the key "config" through MyPlayerPrefs as BaseConfig is. The static part gives the
- * resource server addresses: the base URL is the res_url key of builder_config.txt under
- * Application.streamingAssetsPath, and every resource directory sits below it.
+ * server addresses from builder_config.txt under Application.streamingAssetsPath: the platform
+ * configuration, and the resource base URL, below which every resource directory sits.
  */
 using System.Collections.Generic;
 using System.IO;
@@ -25,6 +25,23 @@ public class Config
     public bool _use_last_loc_lang;
     public bool _is_low_mem;
 
+    private static Dictionary<string, string> _settings;
+
+    /// <summary>
+    /// A value of builder_config.txt under Application.streamingAssetsPath, read once; null when
+    /// the file or the key is missing or the value empty.
+    /// </summary>
+    private static string Setting(string key)
+    {
+        if (_settings == null)
+        {
+            string path = Path.Combine(Application.streamingAssetsPath, "builder_config.txt");
+            _settings = TextParser.ParseIni(File.Exists(path) ? File.ReadAllText(path) : "", null, '=', false);
+        }
+        string value;
+        return _settings.TryGetValue(key, out value) && value.Length > 0 ? value : null;
+    }
+
     /// <summary>
     /// Base URL of the resource server, ending with '/'; null when the setting is missing.
     /// </summary>
@@ -32,14 +49,17 @@ public class Config
     {
         get
         {
-            string path = Path.Combine(Application.streamingAssetsPath, "builder_config.txt");
-            if (!File.Exists(path))
-                return null;
-            string url;
-            if (!TextParser.ParseIni(File.ReadAllText(path), null, '=', false).TryGetValue("res_url", out url) || url.Length == 0)
-                return null;
-            return url.EndsWith("/") ? url : url + "/";
+            string url = Setting("res_url");
+            return url == null || url.EndsWith("/") ? url : url + "/";
         }
+    }
+
+    /// <summary>
+    /// Address of the platform configuration the game loader fetches at start.
+    /// </summary>
+    public static string platform_url
+    {
+        get { return Setting("platform_url"); }
     }
 
     /// <summary>

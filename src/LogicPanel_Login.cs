@@ -15,7 +15,6 @@ using mygui2;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using mygui;
 
 /// <summary>
 /// Entry screen for picking a server and starting. Depending on region it also offers account

@@ -14,7 +14,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System.IO;
 using System.Reflection;
-using ProtoTable;
 using System.Text;
 
 public class LoginModel:Model

@@ -2,12 +2,9 @@
  * Passes tips and broadcasts to a notice view and a broadcast panel created by initNoticeView.
  * Before that call, or while either is hidden, messages are dropped.
  */
-using gprotocol;
 using mygui2; 
 using UnityEngine; 
 using UnityEngine.UI;
-using ACTSystem;
-using mygui;  
 
 public class NoticeControl : Control {
     NoticeView m_noticeview;

@@ -12,7 +12,6 @@ using System.Reflection;
 using UnityEngine;
 using mygui2;
 using UnityEngine.UI;
-using UnityEngine.SocialPlatforms;
 using UnityEngine.EventSystems;
 
 public static class mygui_ext

@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using mygui;
 using resource;
 using UnityEngine;
 using UnityEngine.UI;

@@ -7,7 +7,6 @@
  */
 using UnityEngine;
 using UnityEngine.EventSystems;
-using UnityEngine.Rendering;
 using UnityEngine.UI;
 using System;
 using System.Collections.Generic;

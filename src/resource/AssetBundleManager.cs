@@ -6,7 +6,6 @@
  */
 using System.Collections.Generic;
 using System.Text;
-using cfg;
 using UnityEngine;
 
 namespace resource

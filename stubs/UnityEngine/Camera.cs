@@ -23,6 +23,12 @@ namespace UnityEngine
         /// <summary>The shader that replaces every material's while this camera renders, or null.</summary>
         internal Shader replacementShader { get; private set; }
 
+        /// <summary>The texture this camera renders into instead of the screen, or null.</summary>
+        public RenderTexture targetTexture { get; set; }
+
+        /// <summary>Renders the camera once; nothing is drawn in this stand-in.</summary>
+        public void Render() { }
+
         public void SetReplacementShader(Shader shader, string replacementTag) { replacementShader = shader; }
 
         public void ResetReplacementShader() { replacementShader = null; }

@@ -1,3 +1,5 @@
+namespace ClientTests;
+
 using System;
 using System.Collections;
 using Xunit;

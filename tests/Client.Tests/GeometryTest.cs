@@ -1,3 +1,5 @@
+namespace ClientTests;
+
 using UnityEngine;
 using Xunit;
 

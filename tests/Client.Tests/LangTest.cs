@@ -1,3 +1,5 @@
+namespace ClientTests;
+
 using System.IO;
 using UnityEngine;
 using Xunit;

@@ -1,3 +1,5 @@
+namespace ClientTests;
+
 using System.Collections.Generic;
 using Xunit;
 

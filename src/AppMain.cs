@@ -1,0 +1,76 @@
+/*
+ * The start behaviour that the engine runs on the start scene. It makes itself App.main, relays
+ * the engine messages to App's events and steps the tasks each frame; on Start it boots the base
+ * managers, gets the platform configuration and starts the base loader.
+ */
+using System.Collections;
+using UnityEngine;
+
+public class AppMain : MonoBehaviour
+{
+    void Awake()
+    {
+        App.main = this;
+        DontDestroyOnLoad(gameObject);
+    }
+
+    void Start()
+    {
+        App.config = new Config();
+        App.config.LoadConfig();
+        App.sdk = new GameSdk();
+        App.skin = new GUISkin();
+        BaseApp.Init();
+        Task.Run(StartBase());
+    }
+
+    static IEnumerator StartBase()
+    {
+        yield return Task.Call(MM.game_loader.UpdatePlatform());
+        if (MM.game_loader.model.platform == null)
+        {
+            BaseApp.ShowLoadError(MM.game_loader.UpdatePlatformError, () => Task.Run(StartBase()));
+            yield break;
+        }
+        yield return Task.Call(MM.game_loader.CheckVersion1());
+        if (MM.game_loader.CheckVersion1Error != null)
+        {
+            BaseApp.ShowLoadError(MM.game_loader.CheckVersion1Error, () => Task.Run(StartBase()));
+            yield break;
+        }
+        BaseMM.base_loader.StartBase();
+    }
+
+    void Update()
+    {
+        App.UpdateCount++;
+        if (App.PrepUpdateEvent != null) App.PrepUpdateEvent();
+        if (App.UpdateEvent != null) App.UpdateEvent();
+        Task.UpdateAll();
+    }
+
+    void LateUpdate()
+    {
+        if (App.LateUpdateEvent != null) App.LateUpdateEvent();
+    }
+
+    void OnGUI()
+    {
+        if (App.OnGUIEvent != null) App.OnGUIEvent();
+    }
+
+    void OnApplicationFocus(bool focus)
+    {
+        if (App.OnApplicationFocusEvent != null) App.OnApplicationFocusEvent(focus);
+    }
+
+    void OnApplicationPause(bool pause)
+    {
+        if (App.OnApplicationPauseEvent != null) App.OnApplicationPauseEvent(pause);
+    }
+
+    void OnApplicationQuit()
+    {
+        if (App.OnApplicationQuitEvent != null) App.OnApplicationQuitEvent();
+    }
+}

@@ -1,0 +1,9 @@
+/*
+ * The kind of network connection the device has.
+ */
+public enum NetType
+{
+    None,
+    WIFI,
+    Mobile,
+}

@@ -1,0 +1,11 @@
+/*
+ * What a restart of the game flow goes back to.
+ */
+public enum RestartType
+{
+    None,
+    ChangeAccount,
+    ChangeServer,
+    ChangeChar,
+    Reconnect,
+}

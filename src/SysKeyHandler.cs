@@ -1,0 +1,4 @@
+/*
+ * Handler of a system key press.
+ */
+public delegate void SysKeyHandler(SysKeyInfo info);

@@ -1,0 +1,203 @@
+/*
+ * Stand-in for the engine's player on a device. It builds the start scene (the main camera, the
+ * UI event system and the object with the game's start behaviour), runs the player loop at about
+ * 30 frames a second in real time, and reads the device's input from standard input, one command
+ * a line:
+ *   click PATH       a touch on the UI object at PATH (a path from a root, or its unique end)
+ *   type PATH TEXT   text typed into the input field at PATH
+ *   key back         the back key
+ *   screen           prints the active UI tree with its texts, in place of drawing it
+ *   wait SECONDS     lets the game run before the next command
+ *   quit             ends the player (so does the end of the input)
+ * The game log goes to standard output.
+ * Options: --assets DIR (the Assets folder), --data DIR (the device's data folder),
+ * --size WxH (the screen, default 1280x720).
+ */
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Program
+{
+    const float FrameTime = 1f / 30f;
+
+    static readonly BlockingCollection<string> s_Lines = new BlockingCollection<string>();
+
+    public static int Main(string[] args)
+    {
+        string assets = "Assets", data = Path.Combine(Path.GetTempPath(), "player_data");
+        int width = 1280, height = 720;
+        for (int i = 0; i + 1 < args.Length; i += 2)
+        {
+            if (args[i] == "--assets") assets = args[i + 1];
+            else if (args[i] == "--data") data = args[i + 1];
+            else if (args[i] == "--size")
+            {
+                var wh = args[i + 1].Split('x');
+                width = int.Parse(wh[0]);
+                height = int.Parse(wh[1]);
+            }
+        }
+        assets = Path.GetFullPath(assets);
+        data = Path.GetFullPath(data);
+        Application.Configure(assets, Path.Combine(assets, "StreamingAssets"), data, Path.Combine(data, "cache"));
+        Screen.SetResolution(width, height, true);
+
+        // The start scene.
+        var cam = new GameObject("Main Camera");
+        cam.tag = "MainCamera";
+        cam.AddComponent<Camera>();
+        new GameObject("EventSystem").AddComponent<EventSystem>();
+        new GameObject("App").AddComponent<AppMain>();
+
+        var reader = new Thread(() =>
+        {
+            string line;
+            while ((line = Console.ReadLine()) != null) s_Lines.Add(line);
+            s_Lines.CompleteAdding();
+        });
+        reader.IsBackground = true;
+        reader.Start();
+
+        var watch = Stopwatch.StartNew();
+        double last = 0, wait_until = 0;
+        PlayerLoop.SendFocus(true);
+        while (true)
+        {
+            double now = watch.Elapsed.TotalSeconds;
+            PlayerLoop.Step((float)(now - last));
+            last = now;
+            if (PlayerLoop.QuitRequested) break;
+
+            if (now >= wait_until)
+            {
+                string line;
+                if (s_Lines.TryTake(out line))
+                {
+                    var wait = Run(line.Trim());
+                    if (wait < 0) break;
+                    wait_until = now + wait;
+                }
+                else if (s_Lines.IsCompleted) break;
+            }
+            var sleep = FrameTime - (watch.Elapsed.TotalSeconds - now);
+            if (sleep > 0) Thread.Sleep(TimeSpan.FromSeconds(sleep));
+        }
+        PlayerLoop.SendQuit();
+        Console.Out.Flush();
+        return 0;
+    }
+
+    /// <summary>Runs one input line; returns the seconds to wait, or -1 to quit.</summary>
+    static double Run(string line)
+    {
+        if (line.Length == 0 || line.StartsWith("#")) return 0;
+        Console.WriteLine("> " + line);
+        var parts = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        switch (parts[0])
+        {
+            case "quit":
+                return -1;
+            case "wait":
+                return double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
+            case "key":
+                if (parts.Length > 1 && parts[1] == "back") Input.PressKey(KeyCode.Escape);
+                else Console.WriteLine("unknown key: " + line);
+                return 0;
+            case "screen":
+                Console.Write(DumpScreen());
+                return 0;
+            case "click":
+            case "type":
+            {
+                if (parts.Length < 2) break;
+                var go = FindPath(parts[1]);
+                if (go == null) return 0;
+                if (parts[0] == "click")
+                {
+                    EventSystem.Click(go);
+                }
+                else
+                {
+                    var input = go.GetComponent<InputField>();
+                    if (input == null) Console.WriteLine("no input field at " + parts[1]);
+                    else
+                    {
+                        input.text = parts.Length > 2 ? parts[2] : "";
+                        input.DeactivateInputField();
+                    }
+                }
+                return 0;
+            }
+        }
+        Console.WriteLine("unknown command: " + line);
+        return 0;
+    }
+
+    static IEnumerable<GameObject> Roots()
+    {
+        foreach (var go in PlayerLoop.SceneRoots()) yield return go;
+    }
+
+    static string PathOf(Transform t)
+    {
+        return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+    }
+
+    /// <summary>The active object at a full path, or the only active one whose path ends with it.</summary>
+    static GameObject FindPath(string path)
+    {
+        var found = new List<GameObject>();
+        foreach (var root in Roots()) Collect(root.transform, path, found);
+        foreach (var go in found)
+            if (PathOf(go.transform) == path) return go;
+        if (found.Count == 1) return found[0];
+        Console.WriteLine(found.Count == 0 ? "nothing at " + path : "more than one object at " + path);
+        return null;
+    }
+
+    static void Collect(Transform t, string path, List<GameObject> found)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        var p = PathOf(t);
+        if (p == path || p.EndsWith("/" + path)) found.Add(t.gameObject);
+        foreach (Transform c in t) Collect(c, path, found);
+    }
+
+    /// <summary>The active UI objects, one a line, indented by depth, with what they show.</summary>
+    static string DumpScreen()
+    {
+        var sb = new StringBuilder("---- screen ----\n");
+        foreach (var root in Roots())
+        {
+            if (root.activeInHierarchy && root.transform is RectTransform) Dump(root.transform, 0, sb);
+        }
+        foreach (var label in GUI.drawn) sb.Append("[GUI] ").Append(label).Append('\n');
+        sb.Append("----------------\n");
+        return sb.ToString();
+    }
+
+    static void Dump(Transform t, int depth, StringBuilder sb)
+    {
+        var go = t.gameObject;
+        if (!go.activeInHierarchy) return;
+        sb.Append(' ', depth * 2).Append(go.name);
+        var text = go.GetComponent<Text>();
+        if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+        var input = go.GetComponent<InputField>();
+        if (input != null) sb.Append(" [input \"").Append(input.text).Append("\"]");
+        var toggle = go.GetComponent<Toggle>();
+        if (toggle != null) sb.Append(toggle.isOn ? " [on]" : " [off]");
+        var sel = go.GetComponent<Selectable>();
+        if (sel != null && !sel.interactable) sb.Append(" [disabled]");
+        sb.Append('\n');
+        foreach (Transform c in t) Dump(c, depth + 1, sb);
+    }
+}
