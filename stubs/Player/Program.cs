@@ -10,8 +10,9 @@
  *   wait SECONDS     lets the game run before the next command
  *   quit             ends the player (so does the end of the input)
  * The game log goes to standard output.
- * Options: --assets DIR (the Assets folder), --data DIR (the device's data folder),
- * --size WxH (the screen, default 1280x720).
+ * Options: --assets DIR (the Assets folder), --streaming DIR (the streaming assets, default
+ * Assets/StreamingAssets), --data DIR (the device's data folder), --size WxH (the screen, default
+ * 1280x720).
  */
 using System;
 using System.Collections.Concurrent;
@@ -32,11 +33,12 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        string assets = "Assets", data = Path.Combine(Path.GetTempPath(), "player_data");
+        string assets = "Assets", streaming = null, data = Path.Combine(Path.GetTempPath(), "player_data");
         int width = 1280, height = 720;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             if (args[i] == "--assets") assets = args[i + 1];
+            else if (args[i] == "--streaming") streaming = args[i + 1];
             else if (args[i] == "--data") data = args[i + 1];
             else if (args[i] == "--size")
             {
@@ -47,7 +49,8 @@ public static class Program
         }
         assets = Path.GetFullPath(assets);
         data = Path.GetFullPath(data);
-        Application.Configure(assets, Path.Combine(assets, "StreamingAssets"), data, Path.Combine(data, "cache"));
+        streaming = Path.GetFullPath(streaming ?? Path.Combine(assets, "StreamingAssets"));
+        Application.Configure(assets, streaming, data, Path.Combine(data, "cache"));
         Screen.SetResolution(width, height, true);
 
         // The start scene.
