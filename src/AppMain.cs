@@ -20,6 +20,7 @@ public class AppMain : MonoBehaviour
         App.config.LoadConfig();
         App.sdk = new GameSdk();
         App.skin = new GUISkin();
+        App.skin.font = new Font();
         BaseApp.Init();
         Task.Run(StartBase());
     }

@@ -95,6 +95,8 @@ public static class Program
         }
         PlayerLoop.SendQuit();
         Console.Out.Flush();
+        // The app's process ends with it, worker threads included, as on a device.
+        Environment.Exit(0);
         return 0;
     }
 
