@@ -1,7 +1,7 @@
 /*
  * The project's additions to the UI library as static helpers and extension methods: rect
- * bounds and pointer tests, grey-out, simulated clicks, scrolling a target into view, and object
- * queries (active in the hierarchy, child of, path, parenting).
+ * bounds and pointer tests, grey-out, simulated clicks, scrolling a target into view, and whether a
+ * transform is active in the hierarchy.
  */
 using System.Runtime.CompilerServices;
 using UnityEngine.EventSystems;
@@ -77,29 +77,6 @@ namespace UnityEngine
         public static bool IsActive(this Transform t)
         {
             return t != null && t.gameObject.activeInHierarchy;
-        }
-
-        public static bool IsChildOf(this GameObject go, GameObject parent)
-        {
-            for (Transform t = go != null ? go.transform : null; t != null; t = t.parent)
-                if (t.gameObject == parent) return true;
-            return false;
-        }
-
-        /// <summary>
-        /// The names from the root down to go, joined by "/".
-        /// </summary>
-        public static string GetPath(this GameObject go)
-        {
-            string path = go.name;
-            for (Transform t = go.transform.parent; t != null; t = t.parent)
-                path = t.name + "/" + path;
-            return path;
-        }
-
-        public static void SetParent(this GameObject go, GameObject parent)
-        {
-            go.transform.SetParent(parent != null ? parent.transform : null, false);
         }
     }
 }
