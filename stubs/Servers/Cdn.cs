@@ -1,5 +1,5 @@
 /*
- * The resource CDN: at start it publishes every directory under Assets/Cdn. A folder named with
+ * Stand-in for the resource CDN: at start it publishes every directory under Assets/Cdn. A folder named with
  * a bundle extension (".ab", ".sdr" ...) becomes one bundle file, a zip archive of its files; a
  * file under share_data/ is published gzip-compressed, as the client decompresses share data;
  * other files go as they are. Each directory gets its filelist, one line a file

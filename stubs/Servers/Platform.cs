@@ -1,5 +1,5 @@
 /*
- * The platform configuration source: GET /platform answers the JSON object of data/platform.json
+ * Stand-in for the platform configuration source: GET /platform answers the JSON object of data/platform.json
  * with "{base}" replaced by this server's address, and the filelist version of every published
  * CDN directory added to its config map as "flist_ver-<dir>".
  */
