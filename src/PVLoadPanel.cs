@@ -184,7 +184,7 @@ internal class PVLoadPanel : MyPanel2
     {
         // Any previous loader is skipped first so two loaders never run at once.
         ClearLoader();
-        string res_ver = BaseMM.base_loader.model.server_proxy.res_ver;
+        string res_ver = BaseMM.base_loader.model.server_proxy?.res_ver;
         uint res_ver_gid = FileListUtils.ParseVer(res_ver);
         List<FileInfo> losts = CacheManager.GetLostedFiles(res_ver_gid, want_pv, false);
         _loader = new CacheLoader();

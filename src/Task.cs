@@ -222,6 +222,26 @@ public class Task
     }
 
     /// <summary>
+    /// Steps e and the coroutines it calls (Task.Call) as one sequence, for a coroutine stepped by
+    /// hand with MoveNext; the other yielded values pass through.
+    /// </summary>
+    public static IEnumerator Flatten(IEnumerator e)
+    {
+        var stack = new Stack<IEnumerator>();
+        stack.Push(e);
+        while (stack.Count > 0)
+        {
+            IEnumerator top = stack.Peek();
+            if (!top.MoveNext())
+                stack.Pop();
+            else if (top.Current is IEnumerator)
+                stack.Push((IEnumerator)top.Current);
+            else
+                yield return top.Current;
+        }
+    }
+
+    /// <summary>
     /// Registers leave to run when the calling coroutine ends or its task is stopped; for a
     /// coroutine running through Task.Call that is when the call returns.
     /// </summary>

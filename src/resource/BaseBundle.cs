@@ -2,7 +2,7 @@
  * Base of every bundle: a named group of downloads that together give one object. The constructor
  * queues a loading task, and the static UpdateLoading (called each frame from DownloadManager's
  * loop) steps all of them. Loading runs CollectAllItems, which adds the first downloads, then
- * CollectSubItems, which may add more in stages, waits for every download and calls OnLoadDone.
+ * CollectSubItems, which may add more in stages until one fails, waits for every download and calls OnLoadDone.
  * Build then hands out what OnBuild makes from the loaded items.
  */
 using System.Collections;
@@ -48,19 +48,21 @@ namespace resource
 
 		IEnumerator Load()
 		{
-			// The first step only yields, so the creator can still set options such as
-			// PrefabBundle.NeedInitGo.
-			yield return null;
 			while (_is_low_pri && !_is_fastest && DownloadManager.GetLoadingWaitCount() > 0)
 				yield return null;
+			// The first downloads are added at once, as callers may read them right after creating
+			// the bundle (DynTexture waits on SingleBundle.item); the step ends there, so the
+			// creator can still set options such as PrefabBundle.NeedInitGo.
+			bool collected = CollectAllItems();
+			yield return null;
 
-			if (!CollectAllItems())
+			if (!collected)
 			{
 				_error = "collect items failed, config:" + _config;
 			}
 			else
 			{
-				yield return Task.Call(CollectSubItems());
+				yield return Task.Call(UntilError(CollectSubItems()));
 				while (!DownloadHelper.IsAllDone(_items))
 					yield return null;
 				var item = DownloadHelper.GetErrorItem(_items);
@@ -72,6 +74,16 @@ namespace resource
 			if (_error != null)
 				Log.LogError("Bundle load failed, config:{0}, error:{1}", _config, _error);
 			_is_done = true;
+		}
+
+		/// <summary>
+		/// Steps the collecting only while no download has failed, as later steps read what the
+		/// earlier downloads gave (a scene's objects come from its XML).
+		/// </summary>
+		IEnumerator UntilError(IEnumerator e)
+		{
+			while (DownloadHelper.GetErrorItem(_items) == null && e.MoveNext())
+				yield return e.Current;
 		}
 
 		public string Config { get { return _config; } }

@@ -6,7 +6,8 @@
  *   click PATH       a touch on the UI object at PATH (a path from a root, or its unique end)
  *   type PATH TEXT   text typed into the input field at PATH
  *   key back         the back key
- *   screen           prints the active UI tree with its texts, in place of drawing it
+ *   screen           prints the active UI tree with its texts, in place of drawing it, and the
+ *                    sounds playing
  *   wait SECONDS     lets the game run before the next command
  *   quit             ends the player (so does the end of the input)
  * The game log goes to standard output.
@@ -185,6 +186,9 @@ public static class Program
             if (root.activeInHierarchy && root.transform is RectTransform) Dump(root.transform, 0, sb);
         }
         foreach (var label in GUI.drawn) sb.Append("[GUI] ").Append(label).Append('\n');
+        foreach (var root in Roots())
+            foreach (var a in root.GetComponentsInChildren<AudioSource>())
+                if (a.isPlaying) sb.AppendFormat("[audio] {0}: {1}, volume {2:0.00}{3}{4}\n", a.name, a.clip.name, a.volume, a.loop ? ", loop" : "", a.mute ? ", muted" : "");
         sb.Append("----------------\n");
         return sb.ToString();
     }

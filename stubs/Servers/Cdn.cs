@@ -3,7 +3,8 @@
  * a bundle extension (".ab", ".sdr" ...) becomes one bundle file, a zip archive of its files; a
  * file under share_data/ is published gzip-compressed, as the client decompresses share data;
  * other files go as they are. Each directory gets its filelist, one line a file
- * ("rel_pathname,version,size"; the version is a hash of the published bytes), under every name
+ * ("rel_pathname,version,size,res_ver,pv"; the version is a hash of the published bytes, res_ver
+ * is 0, pv the preview version: N for a name tagged "--pvN", else 1), under every name
  * a client may ask for: per language found in the file names' "--l<lang>" tags (files tagged for
  * another language are left out) and per texture quality. Files are served at
  * /cdn/<dir>/<rel_pathname>, the filelist also with the ".<version>.VERSION" suffix.
@@ -50,7 +51,8 @@ public static class Cdn
                 {
                     var lt = Tags(f.Key).FirstOrDefault(t => t.StartsWith("l"));
                     if (lt != null && lt != "l" + lang) continue;
-                    sb.AppendFormat("{0},{1},{2}\n", f.Key, Version(f.Value), f.Value.Length);
+                    var pv = Tags(f.Key).FirstOrDefault(t => t.StartsWith("pv"));
+                    sb.AppendFormat("{0},{1},{2},0,{3}\n", f.Key, Version(f.Value), f.Value.Length, pv == null ? "1" : pv.Substring(2));
                 }
                 var text = Encoding.UTF8.GetBytes(sb.ToString());
                 all.Append(sb);

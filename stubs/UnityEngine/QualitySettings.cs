@@ -1,13 +1,14 @@
 /*
  * Stand-in for the engine's QualitySettings: the current level among the stock six quality levels
- * (0 Fastest to 5 Fantastic), starting at Good.
+ * (0 Fastest to 5 Fantastic). It starts at 1, the level the project's settings give its builds
+ * (QualityControl holds it there and reports any other).
  */
 
 namespace UnityEngine
 {
     public partial class QualitySettings
     {
-        static int s_Level = 3;
+        static int s_Level = 1;
 
         public static int GetQualityLevel() { return s_Level; }
 

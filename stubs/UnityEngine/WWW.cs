@@ -86,7 +86,8 @@ namespace UnityEngine
             {
                 if (url.StartsWith("file:"))
                 {
-                    string path = new Uri(url).LocalPath;
+                    // "file:///" followed by an absolute path (as the cache makes it) names that path.
+                    string path = new Uri(url.Replace("file:////", "file:///")).LocalPath;
                     if (!File.Exists(path))
                         throw new IOException("Couldn't open file " + path);
                     _bytes = await File.ReadAllBytesAsync(path, _cts.Token);

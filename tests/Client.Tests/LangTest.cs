@@ -1,6 +1,7 @@
 namespace ClientTests;
 
 using System.IO;
+using System.Runtime.Loader;
 using UnityEngine;
 using Xunit;
 
@@ -26,9 +27,13 @@ public class LangTest
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, "builder_config.txt"), "lang_id=tw\nly_name=kl\nlocal_version=2.0.1\nis_shenhe=1\n");
         Application.Configure(dir, dir, Path.Combine(dir, "data"), Path.Combine(dir, "cache"));
-        Assert.Equal("2.0.1_kl", BuilderConfig.GetVersionAndLianYun());
-        Assert.Equal(1, BuilderConfig.is_shenhe);
-        Assert.Equal("叁", Lang.ChineseNum(3));
-        Assert.Equal("?", Lang.ChineseNum(10));
+        // BuilderConfig reads its file once per process; a fresh copy of the code reads this one.
+        var code = new AssemblyLoadContext(null, true).LoadFromAssemblyPath(typeof(BuilderConfig).Assembly.Location);
+        var config = code.GetType("BuilderConfig");
+        var chinese = code.GetType("Lang").GetMethod("ChineseNum");
+        Assert.Equal("2.0.1_kl", config.GetMethod("GetVersionAndLianYun").Invoke(null, null));
+        Assert.Equal(1, config.GetField("is_shenhe").GetValue(null));
+        Assert.Equal("叁", chinese.Invoke(null, new object[] { 3 }));
+        Assert.Equal("?", chinese.Invoke(null, new object[] { 10 }));
     }
 }

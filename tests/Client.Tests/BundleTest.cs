@@ -1,0 +1,39 @@
+namespace ClientTests;
+
+using resource;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Objects built from bundles: a sound, a light-map texture, a prefab, a character with its
+/// materials, and shaders by name.
+/// </summary>
+[Collection("PlayerLoop")]
+public class BundleTest
+{
+    [Fact]
+    public void BundlesGiveSoundsTexturesPrefabsAndCharacters()
+    {
+        SharedContent.Open();
+        ShaderManager.Init();
+        var audio = BundleManager.GetBundle<AudioBundle>(AudioBundle.GetResName(90008));
+        var tex = BundleManager.GetBundle<SingleBundle>("101_xinshoucun-near0.lm");
+        var prefab = BundleManager.GetBundle<PrefabBundle>(PrefabBundle.GetResName("House01"));
+        var hero = BundleManager.GetBundle<AnimatBundle>("hero1/sdr/tex1");
+        Assert.True(SharedContent.Until(() => audio.IsDone && tex.IsDone && prefab.IsDone && hero.IsDone));
+        Assert.Equal(1f, audio.Clip.length, 3);
+        Assert.Equal("near0", ((Texture2D)tex.Build()).name);
+        Assert.NotSame(prefab.Build(), prefab.Build());
+
+        var go = (GameObject)hero.Build();
+        Assert.Same(hero, AnimatBundle.GetBundle(go));
+        Assert.Equal("hero1", AnimatBundle.GetSkeletonName(hero.Config));
+        Assert.True(AnimatBundle.IsMeshNameExist("hero1/sdr/any"));
+        AnimatBundle.SetMaterial(go, MaterialQuality.High);
+        var body = go.GetComponentInChildren<SkinnedMeshRenderer>();
+        Assert.Equal("tex1", body.sharedMaterial.mainTexture.name);
+        Assert.True(AnimatBundle.ChangeToAlpha(body));
+        Assert.Equal("Transparent/ZTest (Double Side)", body.sharedMaterial.shader.name);
+        Assert.Equal("Mobile/Diffuse", ShaderManager.CreateMaterial("Diffuse").shader.name);
+    }
+}

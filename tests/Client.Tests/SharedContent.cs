@@ -1,0 +1,59 @@
+namespace ClientTests;
+
+/*
+ * The shared resources as a first start leaves them in the device's cache, opened in-process: one
+ * start of the program fills a data folder, then the cache list becomes the file list that the
+ * resource layer loads from, so bundles are built from the published content.
+ */
+using System;
+using System.Diagnostics;
+using System.IO;
+using resource;
+using UnityEngine;
+
+public static class SharedContent
+{
+    static string s_Data;
+
+    /// <summary>Opens the cached resources (starting the program once per test run).</summary>
+    public static void Open()
+    {
+        if (s_Data == null)
+        {
+            using (var run = new PlayerRun())
+            {
+                run.WaitFor("[STATE]LoginControl.Start");
+                run.Quit();
+                s_Data = run.DataDir;
+            }
+            Application.Configure(Path.Combine(PlayerRun.Root, "Assets"), Path.Combine(PlayerRun.Root, "Assets", "StreamingAssets"), s_Data, Path.Combine(s_Data, "cache"));
+            CacheManager.InitCache();
+            var list = new FileList();
+            var parse = list.Parse("file:///" + CacheManager.GetAssetPath(), File.ReadAllText(Path.Combine(s_Data, "assets", "filelist.txt")), null);
+            while (parse.MoveNext()) { }
+            CacheManager.BuildCacheList(list.rel_pathname_map);
+            FileManager.SetFilelist(list, false);
+            DownloadManager.Init();
+        }
+        BundleManager.Init();
+    }
+
+    /// <summary>Runs frames of 1/30 s until done is true; false after about five seconds.</summary>
+    public static bool Until(Func<bool> done)
+    {
+        var watch = Stopwatch.StartNew();
+        while (!done())
+        {
+            if (watch.Elapsed.TotalSeconds > 5) return false;
+            Frame(1f / 30);
+        }
+        return true;
+    }
+
+    public static void Frame(float dt)
+    {
+        PlayerLoop.Step(dt);
+        Task.UpdateAll();
+        System.Threading.Thread.Sleep(1);
+    }
+}
