@@ -8,6 +8,7 @@ using Xunit;
 /// the pack panel offers its files, downloads them on a click (with the click's sound), and the
 /// start goes on with preview version 2.
 /// </summary>
+[Collection("PlayerLoop")]
 public class PreviewPackTest
 {
     static string ScreenWith(PlayerRun run, string text)
