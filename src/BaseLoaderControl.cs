@@ -412,8 +412,8 @@ public class BaseLoaderControl : Control
 
 				if (!has_load_data)
 				{
-					// 开始下载插件
-					var res_url = "https://mods.example/plugins/GamePlugins.dll";
+					// 开始下载插件, 地址取自 builder_config.txt 的 plugin_url
+					var res_url = Config.plugin_url;
 					var waiter = new WWWLoader(res_url);
 					while (!waiter.IsDone)
 					{

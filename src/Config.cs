@@ -2,7 +2,8 @@
  * App-level settings behind App.config: texture quality, the preview version and debug switches,
  * stored under the key "config" through MyPlayerPrefs as BaseConfig is. The static part gives the
  * server addresses from builder_config.txt under Application.streamingAssetsPath: the platform
- * configuration, and the resource base URL, below which every resource directory sits.
+ * configuration, the resource base URL, below which every resource directory sits, and the game
+ * plugin.
  */
 using System.Collections.Generic;
 using System.IO;
@@ -60,6 +61,14 @@ public class Config
     public static string platform_url
     {
         get { return Setting("platform_url"); }
+    }
+
+    /// <summary>
+    /// Address of the game plugin, GamePlugins.dll, that the base loader downloads.
+    /// </summary>
+    public static string plugin_url
+    {
+        get { return Setting("plugin_url"); }
     }
 
     /// <summary>

@@ -48,13 +48,15 @@ namespace resource
 
 		IEnumerator Load()
 		{
-			// The first step only yields, so the creator can still set options such as
-			// PrefabBundle.NeedInitGo.
+			// The items are collected at once (a SingleBundle's item is read right after creation),
+			// a low-priority bundle's only once no download waits. The first step then only yields,
+			// so the creator can still set options such as PrefabBundle.NeedInitGo.
+			bool collected = _is_low_pri || CollectAllItems();
 			yield return null;
 			while (_is_low_pri && !_is_fastest && DownloadManager.GetLoadingWaitCount() > 0)
 				yield return null;
 
-			if (!CollectAllItems())
+			if (!collected || (_is_low_pri && !CollectAllItems()))
 			{
 				_error = "collect items failed, config:" + _config;
 			}

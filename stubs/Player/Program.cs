@@ -6,7 +6,8 @@
  *   click PATH       a touch on the UI object at PATH (a path from a root, or its unique end)
  *   type PATH TEXT   text typed into the input field at PATH
  *   key back         the back key
- *   screen           prints the active UI tree with its texts, in place of drawing it
+ *   screen           prints the active UI tree with its texts, in place of drawing it, and the
+ *                    clipboard's text
  *   wait SECONDS     lets the game run before the next command
  *   quit             ends the player (so does the end of the input)
  * The game log goes to standard output.
@@ -185,6 +186,7 @@ public static class Program
             if (root.activeInHierarchy && root.transform is RectTransform) Dump(root.transform, 0, sb);
         }
         foreach (var label in GUI.drawn) sb.Append("[GUI] ").Append(label).Append('\n');
+        if (GUIUtility.systemCopyBuffer != "") sb.Append("[clipboard] ").Append(GUIUtility.systemCopyBuffer.Replace("\n", "\\n")).Append('\n');
         sb.Append("----------------\n");
         return sb.ToString();
     }

@@ -40,6 +40,14 @@ public static class Program
         Cdn.Publish(Path.Combine(assets, "Cdn"));
         s_Routes["cdn"] = Cdn.Handle;
         s_Routes["platform"] = Platform.Handle;
+        s_Routes["servlist.php"] = ServerList.Handle;
+        s_Routes["tools"] = ServerList.HandleCharacters;
+        s_Routes["login"] = GameLogin.Handle;
+        s_Routes["proxy"] = GameLogin.HandleProxy;
+        s_Routes["active.php"] = Activation.Handle;
+        // The built game plugin (stubs/GamePlugins), copied beside this program.
+        s_Routes["plugins"] = ctx => { if (ctx.Request.Url.AbsolutePath != "/plugins/GamePlugins.dll") Reply(ctx, 404, "not found");
+            else Reply(ctx, 200, File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "GamePlugins.dll"))); };
 
         var listener = new HttpListener();
         listener.Prefixes.Add(BaseUrl + "/");

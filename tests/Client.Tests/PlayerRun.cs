@@ -3,7 +3,8 @@ namespace ClientTests;
 /*
  * Runs the program as the start command does: the stand-in servers on a free loopback port and the
  * player against them, with a fresh data folder (or a given one), and talks to the player over its
- * standard input and output. A test may change the shipped settings or the CDN content of its run.
+ * standard input and output. A test may change the shipped settings, the CDN content or the
+ * servers' data of its run.
  */
 using System;
 using System.Collections.Generic;
@@ -38,13 +39,20 @@ public sealed class PlayerRun : IDisposable
         CopyDir(Path.Combine(Root, "Assets"), assets);
         foreach (var f in Directory.GetFiles(Path.Combine(assets, "StreamingAssets"), "*.txt"))
             File.WriteAllText(f, File.ReadAllText(f).Replace("127.0.0.1:8000", "127.0.0.1:" + Port));
+        CopyDir(Path.Combine(Root, "stubs/Servers/data"), ServerData(assets));
         if (edit != null) edit(assets);
         _servers = Start("stubs/Servers/bin/Debug/net10.0/Servers.dll",
-            Port + " --assets " + assets + " --out " + ServerOut + " --data " + Path.Combine(Root, "stubs/Servers/data"), null);
+            Port + " --assets " + assets + " --out " + ServerOut + " --data " + ServerData(assets), null);
         var watch = Stopwatch.StartNew();
         while (!Listening() && watch.Elapsed.TotalSeconds < 30) Thread.Sleep(50);
         _player = Start("stubs/Player/bin/Debug/net10.0/Player.dll",
             "--assets " + assets + " --data " + DataDir, _log);
+    }
+
+    /// <summary>The run's copy of the servers' data files, beside its Assets copy.</summary>
+    public static string ServerData(string assets)
+    {
+        return Path.Combine(Path.GetDirectoryName(assets), "server_data");
     }
 
     /// <summary>A settings line of a StreamingAssets file, set in an edit callback.</summary>
