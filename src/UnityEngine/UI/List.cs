@@ -27,9 +27,10 @@ namespace UnityEngine.UI
         /// </summary>
         public bool is_clone;
         /// <summary>
-        /// Prototype the item pool builds this list's items from, if any.
+        /// Prototype the item pool builds this list's items from, if any ("" for none, as the engine
+        /// loads an unset string).
         /// </summary>
-        public string item_proto_id;
+        public string item_proto_id = "";
         /// <summary>
         /// Unique id of the list; the pool gives the items this list made back only to it.
         /// </summary>
