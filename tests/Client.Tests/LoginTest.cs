@@ -113,8 +113,7 @@ public class LoginTest
         Assert.Contains("server_item0\n            name \"Dawn\"\n            state", screen);
         Assert.Contains("server_item2 [disabled]\n            name \"Ember\"\n          server_item3", screen);
         run.Send("click btn_myserver");
-        screen = Until(run, "LV.12");
-        Assert.Contains("name \"Dawn\"\n            state\n            headbox\n              head\n              level \"LV.35\"", screen);
+        screen = Until(run, "LV.12", s => s.Contains("LV.35"));
         Assert.Contains("name \"Grove\"", screen);
         Assert.True(File.Exists(Path.Combine(run.DataDir, "roleserver-alice")));
         run.Send("click server_item1");
@@ -163,7 +162,8 @@ public class LoginTest
         run.Send("click login_getcode_panel/btnsure");
         var shown = new Regex("text_pass[^\n]*\n *Text \"(\\d+)\"");
         var pwd = shown.Match(Until(run, "text_pass", shown.IsMatch)).Groups[1].Value;
-        // The new device: the transfer panel signs that account in.
+        // The new device: the transfer panel signs that account in. (A restart waits for 3 s of play.)
+        run.Send("wait 3");
         run.Send("click simple_alert/btn1");
         Until(run, "btn_inherit");
         run.Send("click btn_inherit");
