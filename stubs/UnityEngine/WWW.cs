@@ -86,7 +86,8 @@ namespace UnityEngine
             {
                 if (url.StartsWith("file:"))
                 {
-                    string path = new Uri(url).LocalPath;
+                    // As the engine does, extra slashes after "file:" are taken as one ("file:////tmp/a" is /tmp/a).
+                    string path = new Uri("file:///" + url.Substring(5).TrimStart('/')).LocalPath;
                     if (!File.Exists(path))
                         throw new IOException("Couldn't open file " + path);
                     _bytes = await File.ReadAllBytesAsync(path, _cts.Token);
