@@ -40,6 +40,7 @@ public static class Program
         Cdn.Publish(Path.Combine(assets, "Cdn"));
         s_Routes["cdn"] = Cdn.Handle;
         s_Routes["platform"] = Platform.Handle;
+        s_Routes["report"] = Report.Handle;
 
         var listener = new HttpListener();
         listener.Prefixes.Add(BaseUrl + "/");
