@@ -1,6 +1,7 @@
 namespace ClientTests;
 
 using System.IO;
+using System.Runtime.Loader;
 using UnityEngine;
 using Xunit;
 
@@ -26,8 +27,11 @@ public class LangTest
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, "builder_config.txt"), "lang_id=tw\nly_name=kl\nlocal_version=2.0.1\nis_shenhe=1\n");
         Application.Configure(dir, dir, Path.Combine(dir, "data"), Path.Combine(dir, "cache"));
-        Assert.Equal("2.0.1_kl", BuilderConfig.GetVersionAndLianYun());
-        Assert.Equal(1, BuilderConfig.is_shenhe);
+        // The settings are read once a process, maybe already by another test: read them in a fresh load.
+        var config = new AssemblyLoadContext(null, true).LoadFromAssemblyPath(typeof(BuilderConfig).Assembly.Location).GetType("BuilderConfig");
+        Assert.Equal("2.0.1_kl", config.GetMethod("GetVersionAndLianYun").Invoke(null, null));
+        Assert.Equal(1, config.GetField("is_shenhe").GetValue(null));
+        BuilderConfig.lang_id = "tw";
         Assert.Equal("叁", Lang.ChineseNum(3));
         Assert.Equal("?", Lang.ChineseNum(10));
     }

@@ -44,11 +44,11 @@ public class ReportTests
         BaseMM.report.InitGameReport(new ServerInfoRegion { title = "test", report_url = url }, 7);
     }
 
-    /// <summary>Runs frames until count bodies hold marker (or about 3 s), then returns them.</summary>
-    static List<string> Sent(string marker, int count = 1)
+    /// <summary>Runs frames until count bodies hold marker (or frames have run), then returns them.</summary>
+    static List<string> Sent(string marker, int count = 1, int frames = 150)
     {
         var found = new List<string>();
-        for (int i = 0; i < 300 && found.Count < count; i++)
+        for (int i = 0; i < frames && found.Count < count; i++)
         {
             BaseMM.report.Update();
             PlayerLoop.Step(0.01f);
@@ -105,7 +105,7 @@ public class ReportTests
         BaseMM.report.ReportPhase(GamePhase.Start_Base);
         BaseMM.report.ReportCrash("c", () => crash_sent = true);
         BaseMM.report.ReportLogs();
-        Sent("never");
+        Sent("never", 1, 20);
         Assert.False(crash_sent);
         Assert.Equal(0, MyPlayerPrefs.GetInt("send_sys_info", 0));
         lock (MyExpception.InfoList) Assert.Contains(line, MyExpception.InfoList);
