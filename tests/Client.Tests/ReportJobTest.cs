@@ -68,7 +68,7 @@ public class ReportJobTest
         {
             Records(run, "platform", "\"show_enter_panel\"");
             for (int i = 0; i < 50 && !run.Screen().Contains("enter_panel2"); i++) Thread.Sleep(100);
-            for (int i = 0; i < 6; i++) run.Send("click enter_panel2/logo");
+            for (int i = 0; i < 6; i++) run.Send("click logo");
             Assert.Contains("btn_report", run.Screen());
             run.Send("click btn_report");
             Assert.Contains(Records(run, "platform", "ReportLogs|"), l => l.Contains("\"type\":\"error\""));
