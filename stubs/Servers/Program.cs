@@ -48,6 +48,7 @@ public static class Program
         // The built game plugin (stubs/GamePlugins), copied beside this program.
         s_Routes["plugins"] = ctx => { if (ctx.Request.Url.AbsolutePath != "/plugins/GamePlugins.dll") Reply(ctx, 404, "not found");
             else Reply(ctx, 200, File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "GamePlugins.dll"))); };
+        s_Routes["report"] = Report.Handle;
 
         var listener = new HttpListener();
         listener.Prefixes.Add(BaseUrl + "/");
