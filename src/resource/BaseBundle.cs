@@ -2,8 +2,8 @@
  * Base of every bundle: a named group of downloads that together give one object. The constructor
  * queues a loading task, and the static UpdateLoading (called each frame from DownloadManager's
  * loop) steps all of them. Loading runs CollectAllItems, which adds the first downloads, then
- * CollectSubItems, which may add more in stages until one fails, waits for every download and calls OnLoadDone.
- * Build then hands out what OnBuild makes from the loaded items.
+ * CollectSubItems, which may add more in stages until one fails, waits for every download and
+ * calls OnLoadDone. Build then hands out what OnBuild makes from the loaded items.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -48,15 +48,15 @@ namespace resource
 
 		IEnumerator Load()
 		{
+			// The items are collected at once (a SingleBundle's item is read right after creation),
+			// a low-priority bundle's only once no download waits. The first step then only yields,
+			// so the creator can still set options such as PrefabBundle.NeedInitGo.
+			bool collected = _is_low_pri || CollectAllItems();
+			yield return null;
 			while (_is_low_pri && !_is_fastest && DownloadManager.GetLoadingWaitCount() > 0)
 				yield return null;
-			// The first downloads are added at once, as callers may read them right after creating
-			// the bundle (DynTexture waits on SingleBundle.item); the step ends there, so the
-			// creator can still set options such as PrefabBundle.NeedInitGo.
-			bool collected = CollectAllItems();
-			yield return null;
 
-			if (!collected)
+			if (!collected || (_is_low_pri && !CollectAllItems()))
 			{
 				_error = "collect items failed, config:" + _config;
 			}

@@ -7,7 +7,7 @@
  *   type PATH TEXT   text typed into the input field at PATH
  *   key back         the back key
  *   screen           prints the active UI tree with its texts, in place of drawing it, and the
- *                    sounds playing
+ *                    sounds playing and the clipboard's text
  *   wait SECONDS     lets the game run before the next command
  *   quit             ends the player (so does the end of the input)
  * The game log goes to standard output.
@@ -189,6 +189,7 @@ public static class Program
         foreach (var root in Roots())
             foreach (var a in root.GetComponentsInChildren<AudioSource>())
                 if (a.isPlaying) sb.AppendFormat("[audio] {0}: {1}, volume {2:0.00}{3}{4}\n", a.name, a.clip.name, a.volume, a.loop ? ", loop" : "", a.mute ? ", muted" : "");
+        if (GUIUtility.systemCopyBuffer != "") sb.Append("[clipboard] ").Append(GUIUtility.systemCopyBuffer.Replace("\n", "\\n")).Append('\n');
         sb.Append("----------------\n");
         return sb.ToString();
     }

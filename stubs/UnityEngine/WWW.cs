@@ -86,8 +86,8 @@ namespace UnityEngine
             {
                 if (url.StartsWith("file:"))
                 {
-                    // "file:///" followed by an absolute path (as the cache makes it) names that path.
-                    string path = new Uri(url.Replace("file:////", "file:///")).LocalPath;
+                    // As the engine does, extra slashes after "file:" are taken as one ("file:////tmp/a" is /tmp/a).
+                    string path = new Uri("file:///" + url.Substring(5).TrimStart('/')).LocalPath;
                     if (!File.Exists(path))
                         throw new IOException("Couldn't open file " + path);
                     _bytes = await File.ReadAllBytesAsync(path, _cts.Token);

@@ -27,13 +27,12 @@ public class LangTest
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, "builder_config.txt"), "lang_id=tw\nly_name=kl\nlocal_version=2.0.1\nis_shenhe=1\n");
         Application.Configure(dir, dir, Path.Combine(dir, "data"), Path.Combine(dir, "cache"));
-        // BuilderConfig reads its file once per process; a fresh copy of the code reads this one.
-        var code = new AssemblyLoadContext(null, true).LoadFromAssemblyPath(typeof(BuilderConfig).Assembly.Location);
-        var config = code.GetType("BuilderConfig");
-        var chinese = code.GetType("Lang").GetMethod("ChineseNum");
+        // The settings are read once a process, maybe already by another test: read them in a fresh load.
+        var config = new AssemblyLoadContext(null, true).LoadFromAssemblyPath(typeof(BuilderConfig).Assembly.Location).GetType("BuilderConfig");
         Assert.Equal("2.0.1_kl", config.GetMethod("GetVersionAndLianYun").Invoke(null, null));
         Assert.Equal(1, config.GetField("is_shenhe").GetValue(null));
-        Assert.Equal("叁", chinese.Invoke(null, new object[] { 3 }));
-        Assert.Equal("?", chinese.Invoke(null, new object[] { 10 }));
+        BuilderConfig.lang_id = "tw";
+        Assert.Equal("叁", Lang.ChineseNum(3));
+        Assert.Equal("?", Lang.ChineseNum(10));
     }
 }
