@@ -26,6 +26,8 @@ public static class SharedContent
                 run.Quit();
                 s_Data = run.DataDir;
             }
+            // The cached files only: the device's settings stay out of the tests in this process.
+            File.Delete(Path.Combine(s_Data, "PlayerPrefs.txt"));
             Application.Configure(Path.Combine(PlayerRun.Root, "Assets"), Path.Combine(PlayerRun.Root, "Assets", "StreamingAssets"), s_Data, Path.Combine(s_Data, "cache"));
             CacheManager.InitCache();
             var list = new FileList();

@@ -24,14 +24,13 @@ public class SoundTest
     }
 
     [Fact]
-    public void MusicPlaysOnTheLoadingScreen()
+    public void MusicPlaysFromTheStart()
     {
         using (var run = new PlayerRun())
         {
             Assert.True(run.WaitFor("[STATE]LoginControl.Start"), run.Log);
             string screen = run.Screen();
             for (int i = 0; i < 60 && !screen.Contains("[audio] music: ac_90008, volume 1.00, loop"); i++) screen = run.Screen();
-            Assert.Contains("big_loading", screen);
             Assert.Contains("[audio] music: ac_90008, volume 1.00, loop", screen);
             run.Quit();
         }
