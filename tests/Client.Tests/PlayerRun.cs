@@ -26,6 +26,7 @@ public sealed class PlayerRun : IDisposable
 
     private Process _servers, _player;
     private readonly StringBuilder _log = new StringBuilder();
+    private readonly StringBuilder _servers_log = new StringBuilder();
     private int _seen;
 
     /// <summary>
@@ -42,7 +43,7 @@ public sealed class PlayerRun : IDisposable
         CopyDir(Path.Combine(Root, "stubs/Servers/data"), ServerData(assets));
         if (edit != null) edit(assets);
         _servers = Start("stubs/Servers/bin/Debug/net10.0/Servers.dll",
-            Port + " --assets " + assets + " --out " + ServerOut + " --data " + ServerData(assets), null);
+            Port + " --assets " + assets + " --out " + ServerOut + " --data " + ServerData(assets), _servers_log);
         var watch = Stopwatch.StartNew();
         while (!Listening() && watch.Elapsed.TotalSeconds < 30) Thread.Sleep(50);
         _player = Start("stubs/Player/bin/Debug/net10.0/Player.dll",
@@ -143,13 +144,13 @@ public sealed class PlayerRun : IDisposable
         return p;
     }
 
+    /// <summary>
+    /// The servers' own "listening" line: probing the port could connect to itself while nothing
+    /// listens yet.
+    /// </summary>
     private bool Listening()
     {
-        try
-        {
-            using (var c = new TcpClient()) { c.Connect(IPAddress.Loopback, Port); return true; }
-        }
-        catch (SocketException) { return false; }
+        lock (_servers_log) return _servers_log.ToString().Contains("listening");
     }
 
     private static int FreePort()
