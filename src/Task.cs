@@ -130,6 +130,8 @@ public class Task
                     continue;
                 }
                 object y = frame.e.Current;
+                if (y == _called)
+                    continue;
                 if (y is IEnumerator)
                 {
                     _frames.Add(new Frame { e = (IEnumerator)y });
@@ -215,31 +217,19 @@ public class Task
 
     /// <summary>
     /// Yielded from a coroutine (`yield return Task.Call(e)`) to run e to its end before going on.
+    /// Inside a running task, e goes on that task's call stack at once, so a coroutine that code
+    /// steps by hand within the task (a download's loading steps) also waits for e: the task runs
+    /// e before it resumes what stepped it.
     /// </summary>
     public static object Call(IEnumerator e)
     {
-        return e;
+        if (_current == null || !_current._stepping)
+            return e;
+        _current._frames.Add(new Frame { e = e });
+        return _called;
     }
 
-    /// <summary>
-    /// Steps e and the coroutines it calls (Task.Call) as one sequence, for a coroutine stepped by
-    /// hand with MoveNext; the other yielded values pass through.
-    /// </summary>
-    public static IEnumerator Flatten(IEnumerator e)
-    {
-        var stack = new Stack<IEnumerator>();
-        stack.Push(e);
-        while (stack.Count > 0)
-        {
-            IEnumerator top = stack.Peek();
-            if (!top.MoveNext())
-                stack.Pop();
-            else if (top.Current is IEnumerator)
-                stack.Push((IEnumerator)top.Current);
-            else
-                yield return top.Current;
-        }
-    }
+    static readonly object _called = new object();
 
     /// <summary>
     /// Registers leave to run when the calling coroutine ends or its task is stopped; for a

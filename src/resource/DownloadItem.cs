@@ -64,7 +64,7 @@ namespace resource
         }
         public DownloadItem(FileInfo info,bool is_fastest)
         {
-            _load_fn = Task.Flatten(LoadingProc(info,is_fastest));
+            _load_fn = LoadingProc(info,is_fastest);
             // The first step runs inside the constructor, so the lost checks and the config lookup
             // happen right away. With a synchronous file read and synchronous bundle creation, the
             // whole load can finish here.
