@@ -30,16 +30,31 @@ public class AppMain : MonoBehaviour
         yield return Task.Call(MM.game_loader.UpdatePlatform());
         if (MM.game_loader.model.platform == null)
         {
-            BaseApp.ShowLoadError(MM.game_loader.UpdatePlatformError, () => Task.Run(StartBase()));
+            ShowLoadError(MM.game_loader.UpdatePlatformError);
             yield break;
         }
         yield return Task.Call(MM.game_loader.CheckVersion1());
         if (MM.game_loader.CheckVersion1Error != null)
         {
-            BaseApp.ShowLoadError(MM.game_loader.CheckVersion1Error, () => Task.Run(StartBase()));
+            ShowLoadError(MM.game_loader.CheckVersion1Error);
             yield break;
         }
         BaseMM.base_loader.StartBase();
+    }
+
+    /// <summary>
+    /// Nothing is downloaded yet, so the error goes on the built-in loading screen and the
+    /// built-in alert asks to retry.
+    /// </summary>
+    static void ShowLoadError(string error)
+    {
+        BaseMM.big_loading.ShowBigLoading(LocalLang.GetLang("stat_get_platform_info"));
+        BaseMM.big_loading.SetErrorTitle(error);
+        AppLoader.ShowLoadError(() =>
+        {
+            BaseMM.big_loading.SetErrorTitle(null);
+            Task.Run(StartBase());
+        });
     }
 
     void Update()

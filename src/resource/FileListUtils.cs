@@ -3,7 +3,9 @@
  *     rel_pathname,version,size[,res_ver[,pv]]
  * for example "data/ui/ui_server_panel.ab,17,20480,1.02,0". res_ver is written like "1.02" and
  * read with ParseVer. Blank lines and lines starting with '#' are skipped. A later line for the
- * same path replaces the earlier one, so the local list can be updated by appending lines.
+ * same path replaces the earlier one, so the local list can be updated by appending lines. A
+ * malformed line makes the parse fail: null for a list with a skip prefix argument (FileList),
+ * a FormatException for the local cache list (CacheManager deletes that file).
  */
 using System;
 using System.Collections.Generic;
@@ -18,10 +20,32 @@ namespace resource
 		/// Returns the entries keyed by rel_pathname, each with basepath base_path. Paths starting
 		/// with skip_prefix are left out. Returns null (and logs the line) when a line is malformed.
 		/// </summary>
-		public static Dictionary<string, FileInfo> ParseFilelist(string base_path, string text, string skip_prefix = null)
+		public static Dictionary<string, FileInfo> ParseFilelist(string base_path, string text, string skip_prefix)
+		{
+			try
+			{
+				return Parse(base_path, text, skip_prefix);
+			}
+			catch (FormatException ex)
+			{
+				Log.LogError("ParseFilelist, {0}", ex.Message);
+				return null;
+			}
+		}
+
+		/// <summary>
+		/// The local cache list: throws a FormatException naming the malformed line, so the reader
+		/// can drop the file.
+		/// </summary>
+		public static Dictionary<string, FileInfo> ParseFilelist(string base_path, string text)
+		{
+			return Parse(base_path, text, null);
+		}
+
+		static Dictionary<string, FileInfo> Parse(string base_path, string text, string skip_prefix)
 		{
 			if (text == null)
-				return null;
+				throw new FormatException("no text");
 
 			var dict = new Dictionary<string, FileInfo>();
 			int line_no = 0;
@@ -46,8 +70,7 @@ namespace resource
 				}
 				catch (Exception ex)
 				{
-					Log.LogError("ParseFilelist, bad line {0}: {1}, error:{2}", line_no, line, ex.Message);
-					return null;
+					throw new FormatException(string.Format("bad line {0}: {1}, error:{2}", line_no, line, ex.Message));
 				}
 
 				if (skip_prefix != null && info.rel_pathname.StartsWith(skip_prefix))

@@ -29,8 +29,9 @@ public sealed class PlayerRun : IDisposable
 
     /// <summary>
     /// Copies the Assets folder into the run; edit may change the copy before the servers start.
+    /// With servers false the player starts while the servers are down.
     /// </summary>
-    public PlayerRun(Action<string> edit = null, string data_dir = null)
+    public PlayerRun(Action<string> edit = null, string data_dir = null, bool servers = true)
     {
         Port = FreePort();
         DataDir = data_dir ?? Path.Combine(Dir, "data");
@@ -39,12 +40,18 @@ public sealed class PlayerRun : IDisposable
         foreach (var f in Directory.GetFiles(Path.Combine(assets, "StreamingAssets"), "*.txt"))
             File.WriteAllText(f, File.ReadAllText(f).Replace("127.0.0.1:8000", "127.0.0.1:" + Port));
         if (edit != null) edit(assets);
-        _servers = Start("stubs/Servers/bin/Debug/net10.0/Servers.dll",
-            Port + " --assets " + assets + " --out " + ServerOut + " --data " + Path.Combine(Root, "stubs/Servers/data"), null);
-        var watch = Stopwatch.StartNew();
-        while (!Listening() && watch.Elapsed.TotalSeconds < 30) Thread.Sleep(50);
+        if (servers) StartServers();
         _player = Start("stubs/Player/bin/Debug/net10.0/Player.dll",
             "--assets " + assets + " --data " + DataDir, _log);
+    }
+
+    /// <summary>Starts the servers on the run's port and waits until they listen.</summary>
+    public void StartServers()
+    {
+        _servers = Start("stubs/Servers/bin/Debug/net10.0/Servers.dll",
+            Port + " --assets " + Path.Combine(Dir, "Assets") + " --out " + ServerOut + " --data " + Path.Combine(Root, "stubs/Servers/data"), null);
+        var watch = Stopwatch.StartNew();
+        while (!Listening() && watch.Elapsed.TotalSeconds < 30) Thread.Sleep(50);
     }
 
     /// <summary>A settings line of a StreamingAssets file, set in an edit callback.</summary>
@@ -108,9 +115,12 @@ public sealed class PlayerRun : IDisposable
     public void Dispose()
     {
         try { if (!_player.HasExited) _player.Kill(); } catch (InvalidOperationException) { }
-        try { _servers.Kill(); } catch (InvalidOperationException) { }
+        if (_servers != null)
+        {
+            try { _servers.Kill(); } catch (InvalidOperationException) { }
+            _servers.WaitForExit(10000);
+        }
         _player.WaitForExit(10000);
-        _servers.WaitForExit(10000);
     }
 
     private Process Start(string dll, string args, StringBuilder log)
