@@ -86,7 +86,8 @@ namespace UnityEngine
             {
                 if (url.StartsWith("file:"))
                 {
-                    string path = new Uri(url).LocalPath;
+                    // "file:///" + an absolute path has four slashes, which Uri takes for a network share.
+                    string path = new Uri(url.Replace("file:////", "file:///")).LocalPath;
                     if (!File.Exists(path))
                         throw new IOException("Couldn't open file " + path);
                     _bytes = await File.ReadAllBytesAsync(path, _cts.Token);
