@@ -191,7 +191,7 @@ namespace resource
             {
                 bytes = FileManager.ReadAllBytes(cfg.url, info.rel_pathname, from_url:true);
             }
-            else 
+            if (bytes == null)
             {
                 // This yield returns control to the caller, so the download starts only when
                 // DownloadManager steps the item under its remote limit.
@@ -220,6 +220,7 @@ namespace resource
                         if (CacheManager.ReportCacheError(info))
                         {
                             // try from server
+                            cfg.url = info.GetDownloadUrl();
                             continue;
                         }
 
