@@ -154,13 +154,30 @@ public sealed class PlayerRun : IDisposable
         catch (SocketException) { return false; }
     }
 
+    private static readonly HashSet<int> s_Ports = new HashSet<int>();
+
+    /// <summary>
+    /// A free port below the range the system gives outgoing connections, so that none of the
+    /// many connections of parallel runs takes it before the servers listen on it; never the port
+    /// of another run.
+    /// </summary>
     private static int FreePort()
     {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
+        var random = new Random();
+        while (true)
+        {
+            int p = random.Next(20000, 32000);
+            lock (s_Ports) if (!s_Ports.Add(p)) continue;
+            var l = new TcpListener(IPAddress.Loopback, p);
+            try
+            {
+                l.Start();
+                int port = ((IPEndPoint)l.LocalEndpoint).Port;
+                l.Stop();
+                return port;
+            }
+            catch (SocketException) { }
+        }
     }
 
     private static void CopyDir(string from, string to)
