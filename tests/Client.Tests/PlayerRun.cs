@@ -45,13 +45,21 @@ public sealed class PlayerRun : IDisposable
             "--assets " + assets + " --data " + DataDir, _log);
     }
 
-    /// <summary>Starts the servers on the run's port and waits until they listen.</summary>
+    /// <summary>
+    /// Starts the servers on the run's port and waits until they say they listen (a connection
+    /// made while the listener starts can make it fail).
+    /// </summary>
     public void StartServers()
     {
+        var log = new StringBuilder();
         _servers = Start("stubs/Servers/bin/Debug/net10.0/Servers.dll",
-            Port + " --assets " + Path.Combine(Dir, "Assets") + " --out " + ServerOut + " --data " + Path.Combine(Root, "stubs/Servers/data"), null);
+            Port + " --assets " + Path.Combine(Dir, "Assets") + " --out " + ServerOut + " --data " + Path.Combine(Root, "stubs/Servers/data"), log);
         var watch = Stopwatch.StartNew();
-        while (!Listening() && watch.Elapsed.TotalSeconds < 30) Thread.Sleep(50);
+        while (watch.Elapsed.TotalSeconds < 30 && !_servers.HasExited)
+        {
+            lock (log) if (log.ToString().Contains("listening")) break;
+            Thread.Sleep(50);
+        }
     }
 
     /// <summary>A settings line of a StreamingAssets file, set in an edit callback.</summary>
@@ -143,15 +151,6 @@ public sealed class PlayerRun : IDisposable
         p.BeginOutputReadLine();
         p.BeginErrorReadLine();
         return p;
-    }
-
-    private bool Listening()
-    {
-        try
-        {
-            using (var c = new TcpClient()) { c.Connect(IPAddress.Loopback, Port); return true; }
-        }
-        catch (SocketException) { return false; }
     }
 
     private static readonly HashSet<int> s_Ports = new HashSet<int>();

@@ -108,8 +108,8 @@ public class StartJobsTest
             Assert.Matches("desc \"The update needs 0\\.0\\d+M of mobile data\\. Download now\\?\"", ScreenWith(run, "mobile data"));
             run.Send("click SimpleAlert/simple_alert/btn2");
             Assert.Matches("tip1 \"Checking for resource updates\\.\\.\\. \\d+\\.\\d\\d/\\d+\\.\\d\\dM \\(", ScreenWith(run, "M ("));
-            Assert.True(run.WaitFor("UpdateToCache, save: packs/shaders.sdr"));
             Assert.True(Logged(run, "[STATE]LoginControl.Start"), run.Log);
+            Assert.Contains("UpdateToCache, save: packs/shaders.sdr", run.Log);
         }
         using (var run = new PlayerRun(mobile))
         {
