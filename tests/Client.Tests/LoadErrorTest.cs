@@ -23,7 +23,7 @@ public class LoadErrorTest
             run.StartServers();
             run.Send("click SimpleAlert/simple_alert/btn1");
             Assert.True(StartJobsTest.Logged(run, "[STATE]LoginControl.Start"), run.Log);
-            Assert.Contains("error\n", run.Screen());
+            Assert.Contains("SetErrorTitle, title:\n", run.Log);
         }
     }
 

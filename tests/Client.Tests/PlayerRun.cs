@@ -3,7 +3,8 @@ namespace ClientTests;
 /*
  * Runs the program as the start command does: the stand-in servers on a free loopback port and the
  * player against them, with a fresh data folder (or a given one), and talks to the player over its
- * standard input and output. A test may change the shipped settings or the CDN content of its run.
+ * standard input and output. A test may change the shipped settings, the CDN content or the
+ * servers' data of its run.
  */
 using System;
 using System.Collections.Generic;
@@ -39,6 +40,7 @@ public sealed class PlayerRun : IDisposable
         CopyDir(Path.Combine(Root, "Assets"), assets);
         foreach (var f in Directory.GetFiles(Path.Combine(assets, "StreamingAssets"), "*.txt"))
             File.WriteAllText(f, File.ReadAllText(f).Replace("127.0.0.1:8000", "127.0.0.1:" + Port));
+        CopyDir(Path.Combine(Root, "stubs/Servers/data"), ServerData(assets));
         if (edit != null) edit(assets);
         if (servers) StartServers();
         _player = Start("stubs/Player/bin/Debug/net10.0/Player.dll",
@@ -53,13 +55,19 @@ public sealed class PlayerRun : IDisposable
     {
         var log = new StringBuilder();
         _servers = Start("stubs/Servers/bin/Debug/net10.0/Servers.dll",
-            Port + " --assets " + Path.Combine(Dir, "Assets") + " --out " + ServerOut + " --data " + Path.Combine(Root, "stubs/Servers/data"), log);
+            Port + " --assets " + Path.Combine(Dir, "Assets") + " --out " + ServerOut + " --data " + ServerData(Path.Combine(Dir, "Assets")), log);
         var watch = Stopwatch.StartNew();
         while (watch.Elapsed.TotalSeconds < 30 && !_servers.HasExited)
         {
             lock (log) if (log.ToString().Contains("listening")) break;
             Thread.Sleep(50);
         }
+    }
+
+    /// <summary>The run's copy of the servers' data files, beside its Assets copy.</summary>
+    public static string ServerData(string assets)
+    {
+        return Path.Combine(Path.GetDirectoryName(assets), "server_data");
     }
 
     /// <summary>A settings line of a StreamingAssets file, set in an edit callback.</summary>
