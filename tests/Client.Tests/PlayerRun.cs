@@ -26,13 +26,13 @@ public sealed class PlayerRun : IDisposable
 
     private Process _servers, _player;
     private readonly StringBuilder _log = new StringBuilder();
-    private readonly StringBuilder _servers_log = new StringBuilder();
     private int _seen;
 
     /// <summary>
     /// Copies the Assets folder into the run; edit may change the copy before the servers start.
+    /// With servers false the player starts while the servers are down.
     /// </summary>
-    public PlayerRun(Action<string> edit = null, string data_dir = null)
+    public PlayerRun(Action<string> edit = null, string data_dir = null, bool servers = true)
     {
         Port = FreePort();
         DataDir = data_dir ?? Path.Combine(Dir, "data");
@@ -42,12 +42,26 @@ public sealed class PlayerRun : IDisposable
             File.WriteAllText(f, File.ReadAllText(f).Replace("127.0.0.1:8000", "127.0.0.1:" + Port));
         CopyDir(Path.Combine(Root, "stubs/Servers/data"), ServerData(assets));
         if (edit != null) edit(assets);
-        _servers = Start("stubs/Servers/bin/Debug/net10.0/Servers.dll",
-            Port + " --assets " + assets + " --out " + ServerOut + " --data " + ServerData(assets), _servers_log);
-        var watch = Stopwatch.StartNew();
-        while (!Listening() && watch.Elapsed.TotalSeconds < 30) Thread.Sleep(50);
+        if (servers) StartServers();
         _player = Start("stubs/Player/bin/Debug/net10.0/Player.dll",
             "--assets " + assets + " --data " + DataDir, _log);
+    }
+
+    /// <summary>
+    /// Starts the servers on the run's port and waits until they say they listen (a connection
+    /// made while the listener starts can make it fail).
+    /// </summary>
+    public void StartServers()
+    {
+        var log = new StringBuilder();
+        _servers = Start("stubs/Servers/bin/Debug/net10.0/Servers.dll",
+            Port + " --assets " + Path.Combine(Dir, "Assets") + " --out " + ServerOut + " --data " + ServerData(Path.Combine(Dir, "Assets")), log);
+        var watch = Stopwatch.StartNew();
+        while (watch.Elapsed.TotalSeconds < 30 && !_servers.HasExited)
+        {
+            lock (log) if (log.ToString().Contains("listening")) break;
+            Thread.Sleep(50);
+        }
     }
 
     /// <summary>The run's copy of the servers' data files, beside its Assets copy.</summary>
@@ -117,9 +131,12 @@ public sealed class PlayerRun : IDisposable
     public void Dispose()
     {
         try { if (!_player.HasExited) _player.Kill(); } catch (InvalidOperationException) { }
-        try { _servers.Kill(); } catch (InvalidOperationException) { }
+        if (_servers != null)
+        {
+            try { _servers.Kill(); } catch (InvalidOperationException) { }
+            _servers.WaitForExit(10000);
+        }
         _player.WaitForExit(10000);
-        _servers.WaitForExit(10000);
     }
 
     private Process Start(string dll, string args, StringBuilder log)
@@ -144,22 +161,30 @@ public sealed class PlayerRun : IDisposable
         return p;
     }
 
-    /// <summary>
-    /// The servers' own "listening" line: probing the port could connect to itself while nothing
-    /// listens yet.
-    /// </summary>
-    private bool Listening()
-    {
-        lock (_servers_log) return _servers_log.ToString().Contains("listening");
-    }
+    private static readonly HashSet<int> s_Ports = new HashSet<int>();
 
+    /// <summary>
+    /// A free port below the range the system gives outgoing connections, so that none of the
+    /// many connections of parallel runs takes it before the servers listen on it; never the port
+    /// of another run.
+    /// </summary>
     private static int FreePort()
     {
-        var l = new TcpListener(IPAddress.Loopback, 0);
-        l.Start();
-        int port = ((IPEndPoint)l.LocalEndpoint).Port;
-        l.Stop();
-        return port;
+        var random = new Random();
+        while (true)
+        {
+            int p = random.Next(20000, 32000);
+            lock (s_Ports) if (!s_Ports.Add(p)) continue;
+            var l = new TcpListener(IPAddress.Loopback, p);
+            try
+            {
+                l.Start();
+                int port = ((IPEndPoint)l.LocalEndpoint).Port;
+                l.Stop();
+                return port;
+            }
+            catch (SocketException) { }
+        }
     }
 
     private static void CopyDir(string from, string to)

@@ -1,9 +1,10 @@
 namespace ClientTests;
 
 /*
- * The shared resources as a first start leaves them in the device's cache, opened in-process: one
- * start of the program fills a data folder, then the cache list becomes the file list that the
- * resource layer loads from, so bundles are built from the published content.
+ * The shared resources as a first start leaves them on the device, opened in-process: one start of
+ * the program fills a data folder, then the shared file list it kept, the cache and the bundled
+ * local assets give the resource layer what it loads from, so bundles are built from the published
+ * content.
  */
 using System;
 using System.Diagnostics;
@@ -30,8 +31,12 @@ public static class SharedContent
             File.Delete(Path.Combine(s_Data, "PlayerPrefs.txt"));
             Application.Configure(Path.Combine(PlayerRun.Root, "Assets"), Path.Combine(PlayerRun.Root, "Assets", "StreamingAssets"), s_Data, Path.Combine(s_Data, "cache"));
             CacheManager.InitCache();
+            var local = "file:///" + Path.Combine(Application.streamingAssetsPath, "local_assets") + "/";
+            var local_list = File.ReadAllText(Path.Combine(Application.streamingAssetsPath, "local_assets", FileList.GetFilename(1)));
+            CacheManager.SetExtraFilelist(FileListUtils.ParseFilelist(local, local_list));
             var list = new FileList();
-            var parse = list.Parse("file:///" + CacheManager.GetAssetPath(), File.ReadAllText(Path.Combine(s_Data, "assets", "filelist.txt")), null);
+            var text = File.ReadAllText(Path.Combine(CacheManager.GetAssetPath(), Config.ShareAssetPath + "-" + FileList.GetFilename(1)));
+            var parse = list.Parse(CacheManager.GetAssetPath(), text, "data/");
             while (parse.MoveNext()) { }
             CacheManager.BuildCacheList(list.rel_pathname_map);
             FileManager.SetFilelist(list, false);

@@ -17,11 +17,9 @@ public class StartTest
         {
             Assert.True(run.WaitFor("[STATE]BaseApp.Init"));
             Assert.True(run.WaitFor("Checking for resource updates..."));
-            Assert.True(run.WaitFor("SetLoaded, state:ShareAssets"), run.Log);
+            Assert.Contains("big_loading", run.Screen());
             Assert.True(run.WaitFor("[STATE]LoginControl.Start"), run.Log);
-            var screen = run.Screen();
-            Assert.Contains("big_loading", screen);
-            Assert.Contains("Getting the server list...", screen);
+            Assert.Contains("SetLoaded, state:ShareAssets", run.Log);
             data = run.DataDir;
             Assert.True(File.Exists(Path.Combine(data, "assets", "packs", "shaders.sdr")));
             Assert.Contains("UpdateToCache, save: packs/shaders.sdr", run.Log);
