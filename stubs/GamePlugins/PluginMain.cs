@@ -1,7 +1,7 @@
 /*
  * Stand-in for the rest of the game, which the base loader downloads as GamePlugins.dll and
- * starts. Start logs the account and the server proxy the base loader holds, leaves the login
- * screens and shows the game's screen: a message with the game's change-server and
+ * starts. Start logs the account and the server proxy the base loader holds, sends its reports to
+ * the server's report address, leaves the login screens and shows the game's screen: a message with the game's change-server and
  * change-character buttons, which restart through the base loader, and on JP builds the button
  * that shows the account's transfer code. While the game runs it keeps its session with the
  * proxy, asking it every 2 seconds; when the proxy is lost, or answers that the account signed
@@ -26,6 +26,7 @@ namespace GamePlugins
             var m = BaseMM.base_loader.model;
             Log.LogGameState("GamePlugins started, account:{0}, server:{1}({2}), proxy:{3}:{4}",
                 m.account_region.account, m.server_region.title, m.server_region.server_id, m.server_proxy.proxy_host, m.server_proxy.port);
+            BaseMM.report.InitGameReport(m.server_region, m.server_proxy.pid);
             // The game's scene takes the place of the login screens.
             mygui2.MyPanel2.HideByLeaveScene();
             BaseMM.big_loading.HideBigLoading();

@@ -16,8 +16,8 @@ public class StartTest
         using (var run = new PlayerRun())
         {
             Assert.True(run.WaitFor("[STATE]BaseApp.Init"));
+            Assert.True(run.WaitFor("[STATE]ShowBigLoading, title:Starting..."));
             Assert.True(run.WaitFor("Checking for resource updates..."));
-            Assert.Contains("big_loading", run.Screen());
             Assert.True(run.WaitFor("[STATE]LoginControl.Start"), run.Log);
             Assert.Contains("SetLoaded, state:ShareAssets", run.Log);
             data = run.DataDir;
