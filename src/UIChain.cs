@@ -5,7 +5,7 @@
  * bottom first. UpdateAlpha works out, from the top down, what each panel hides: a
  * ClearShowOthers panel hides the panels below it, a HideOtherPanel panel fades them by its
  * hideAlpha, HideUI hides every panel that does not ignore it. A panel whose alpha reaches 0 has
- * its canvas turned off.
+ * its canvas turned off. A panel covered by a dialog above it gets no touch.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -62,6 +62,19 @@ public static class UIChain
             Object.DontDestroyOnLoad(es);
             EventSystem = es.GetComponent<EventSystem>();
         }
+        EventSystem.filterRaycastHandler += DropCovered;
+    }
+
+    /// <summary>
+    /// Drops the hits on a panel that a panel above covers (see IsTopActive), so it gets no touch.
+    /// </summary>
+    static void DropCovered(List<RaycastResult> list)
+    {
+        list.RemoveAll(r =>
+        {
+            var b = r.gameObject.GetComponentInParent<PanelInfoBehaviour>();
+            return b != null && b.info != null && !IsTopActive(b.info.panel) && IsTopActive_ret == 3;
+        });
     }
 
     /// <summary>

@@ -38,6 +38,8 @@ namespace GamePlugins
                 txt2 = Lang.GetString("game_change_char"),
                 fn2 = () => BaseMM.base_loader.Restart(RestartType.ChangeChar),
                 AutoHide = false,
+                // The game's screen lies below the base's panels (the transfer code panel).
+                depth = 1000,
             };
             if (BaseApp.IsJP)
             {

@@ -1,8 +1,7 @@
 /*
  * Stand-in for the platform configuration source: GET /platform answers the JSON object of data/platform.json
  * with "{base}" replaced by this server's address, and the filelist version of every published
- * CDN directory added to its config map as "flist_ver-<dir>", and the activation address when
- * the accounts' data lists codes.
+ * CDN directory added to its config map as "flist_ver-<dir>".
  */
 using System.Net;
 using System.IO;
@@ -16,7 +15,6 @@ public static class Platform
         var json = JsonNode.Parse(text).AsObject();
         var config = json["config"] as JsonObject;
         if (config == null) json["config"] = config = new JsonObject();
-        json["active_url"] = Activation.Url();
         foreach (var kv in Cdn.FlistVersions) config["flist_ver-" + kv.Key] = kv.Value;
         Program.Reply(ctx, 200, json.ToJsonString());
     }

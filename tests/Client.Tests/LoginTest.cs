@@ -88,18 +88,19 @@ public class LoginTest
     }
 
     [Fact]
-    public void ActivationDialogStaysUntilTheServerAcceptsACode()
+    public void ActivationDialogRefusesCodesAndKeepsTheGameClosed()
     {
-        using var run = LogIn("alice", a => EditData(a, "accounts.json", j => j["alice"]["codes"] = new JsonArray("abc")));
+        using var run = LogIn("alice", a => EditData(a, "platform.json", j => j["active_url"] = "{base}/active.php"));
         Until(run, "请输入您的激活码");
+        run.Send("click btn_list/btn2");
+        run.Send("wait 1");
         run.Send("type text_input xyz");
         run.Send("click btn_list/btn2");
-        Until(run, "Wrong activation code.");
-        Assert.Contains("base_message_panel", run.Screen());
-        run.Send("type text_input abc");
-        run.Send("click btn_list/btn2");
-        var screen = Until(run, "激活码检测通过");
-        Assert.DoesNotContain("base_message_panel", screen);
+        var screen = Until(run, "Wrong activation code.");
+        Assert.DoesNotContain("The account is not activated.", screen);
+        run.Send("click btn_start");
+        Assert.False(run.WaitFor("GamePlugins started", 5), run.Log);
+        Assert.Contains("请输入您的激活码", run.Screen());
     }
 
     [Fact]
