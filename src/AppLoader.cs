@@ -11,10 +11,15 @@ public static class AppLoader
     public static RemoteIniFile remote_version_info1;
 
     /// <summary>
-    /// The error itself is already on the loading screen; this asks to retry and runs next.
+    /// The error itself is already on the loading screen; this asks to retry, clears the error
+    /// line and runs next.
     /// </summary>
     public static void ShowLoadError(Action next)
     {
-        SimpleAlert.Show(LocalLang.GetLang("network_error"), LocalLang.GetLang("btn_retry"), next);
+        SimpleAlert.Show(LocalLang.GetLang("network_error"), LocalLang.GetLang("btn_retry"), () =>
+        {
+            BaseMM.big_loading.SetErrorTitle(null);
+            next();
+        });
     }
 }

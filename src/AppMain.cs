@@ -52,7 +52,6 @@ public class AppMain : MonoBehaviour
         BaseMM.big_loading.SetErrorTitle(error);
         AppLoader.ShowLoadError(() =>
         {
-            BaseMM.big_loading.SetErrorTitle(null);
             Task.Run(StartBase());
         });
     }

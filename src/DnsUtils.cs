@@ -14,7 +14,7 @@ public static class DnsUtils
     }
     
     public static string GetIpsFromUrl(string url) {
-        if(!url.StartsWith("http"))
+        if(url == null || !url.StartsWith("http"))
             return "";
 
         string result = null;

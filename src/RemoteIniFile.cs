@@ -1,7 +1,7 @@
 /*
  * The server-side version of one resource directory's file list, taken from the platform config
  * map: the key "flist_ver-<dir>" holds it (e.g. "flist_ver-share_res=12"). A missing key reads as
- * "0".
+ * null.
  */
 using System.Collections.Generic;
 
@@ -12,7 +12,7 @@ public class RemoteIniFile
     public void Load(string dir_name, Dictionary<string, string> config)
     {
         string ver;
-        _flist_ver = config != null && config.TryGetValue("flist_ver-" + dir_name, out ver) ? ver : "0";
+        _flist_ver = config != null && config.TryGetValue("flist_ver-" + dir_name, out ver) ? ver : null;
     }
 
     public string GetFlistVer()

@@ -218,8 +218,8 @@ public class Task
     /// <summary>
     /// Yielded from a coroutine (`yield return Task.Call(e)`) to run e to its end before going on.
     /// Inside a running task, e goes on that task's call stack at once, so a coroutine that code
-    /// steps by hand within the task (a download's loading steps) also waits for e: the task runs
-    /// e before it resumes what stepped it.
+    /// steps by hand within the task also waits for e: the task runs e before it resumes what
+    /// stepped it.
     /// </summary>
     public static object Call(IEnumerator e)
     {

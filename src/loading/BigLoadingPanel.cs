@@ -71,7 +71,7 @@ namespace loading
 
 		private void AddLogo()
 		{
-			RawImage clone = this.gameObject.FindChild<RawImage>("logo", true, false);
+			RawImage clone = this.gameObject.FindChild<RawImage>("logo", false, false);
 			if (clone != null) {
 				clone.texture = Resources.Load("images/loading/logo", typeof(Texture2D)) as Texture2D;
 			}

@@ -3,9 +3,9 @@
  * cached and lost. InitCache reads the saved filelist.txt. BuildCacheList then puts each remote
  * entry into cached, when its version matches the local or extra list, or into lost.
  * RemoveExpiredAssets deletes local files that were left invalid. Finished downloads come back
- * through UpdateToCache, which writes the bytes, moves the entry from lost to cached and appends a
- * line to filelist.txt. InitCache must run before any lookup, and again after ClearCache, because
- * ClearCache nulls the maps.
+ * through UpdateToCache, which writes the bytes, moves the entry out of lost, puts a local copy of
+ * it into cached and appends a line to filelist.txt. InitCache must run before any lookup, and
+ * again after ClearCache, because ClearCache nulls the maps.
  */
 using System;
 using System.IO;
@@ -200,10 +200,10 @@ namespace resource
 		/// <summary>
 		/// Returns true without writing anything when the path is not lost or its basepath is not
 		/// http. Otherwise it checks the byte count against the expected size, writes the file, and
-		/// gives the entry a local basepath. It then moves the entry to the cached and local maps
-		/// and appends its line to filelist.txt. On failure it returns false and leaves the reason
-		/// in UpdateToCache_Error. An IOException is also kept in IOExceptionError, which stops
-		/// CacheLoader from starting any more downloads.
+		/// puts a copy of the entry with a local basepath into the cached and local maps, while the
+		/// entry keeps its server basepath. It then appends its line to filelist.txt. On failure it
+		/// returns false and leaves the reason in UpdateToCache_Error. An IOException is also kept
+		/// in IOExceptionError, which stops CacheLoader from starting any more downloads.
 		/// </summary>
 		public static bool UpdateToCache(string rel_pathname, byte[] bytes)
 		{
@@ -238,13 +238,14 @@ namespace resource
 					return false;
 				}
 
-				// 移到完整列表中
-				info.basepath = "file:///" + _asset_path;
-				info.valid = true;
+				// 移到完整列表中. The maps take a local copy, as InitCache reads it after a restart;
+				// the shared entry keeps its server basepath for a later download.
+				var local = new FileInfo { basepath = "file:///" + _asset_path, rel_pathname = rel_pathname,
+					version_str = info.version_str, size = info.size, valid = true };
 				info.lost_type = LostType.None;
 				_losted_map.Remove (rel_pathname);
-				_cached_map [rel_pathname] = info;
-				_local_filelist[rel_pathname] = info;
+				_cached_map [rel_pathname] = local;
+				_local_filelist[rel_pathname] = local;
 
 				// 统计文件列表
 				fname = GetLocalFilelistName ();

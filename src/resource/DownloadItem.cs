@@ -161,13 +161,15 @@ namespace resource
 
         private System.Collections.IEnumerator LoadingProc(FileInfo info,bool is_fastest)
         {
-            // A preview-version file may first be updated through a task. lost_type is checked
-            // again only after that update has finished.
+            // A preview-version file may first be updated through the preview pack panel. The item
+            // steps the panel's wait itself, so lost_type is checked again only after the panel
+            // has closed.
             if (info.lost_type == LostType.PreviewVer)
             {
                 if (BaseAppLoader.pv_NeedLoad(info))
                 {
-                    yield return Task.Call(BaseAppLoader.pv_UpdateRes(info.pv, true));
+                    for (var pv_load = BaseAppLoader.pv_UpdateRes(info.pv, true); pv_load.MoveNext(); )
+                        yield return null;
                 }
             }
             if(info.lost_type != LostType.None)

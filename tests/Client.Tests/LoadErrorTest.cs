@@ -55,6 +55,7 @@ public class LoadErrorTest
             Assert.Contains("desc \"Network Error\"", StartJobsTest.ScreenWith(run, "simple_alert"));
             run.Send("click SimpleAlert/simple_alert/btn1");
             Assert.True(StartJobsTest.Logged(run, "[STATE]LoginControl.Start"), run.Log);
+            Assert.Contains("SetErrorTitle, title:\n", run.Log);
             Assert.DoesNotContain("UpdateToCache, save:", run.Log);
         }
         using (var run = StartAgain(a => File.AppendAllText(Path.Combine(a, "filelist.txt"), "broken\n")))

@@ -7,7 +7,8 @@ using Xunit;
 
 /// <summary>
 /// The starter scene: preloaded without objects, then built under the hidden root and shown with
-/// its light map; a scene whose XML is missing fails without breaking the start.
+/// its light map; a scene whose XML is missing fails without breaking the start; a cached XML gone
+/// from disk is fetched from the server again, also after this session downloaded it.
 /// </summary>
 [Collection("PlayerLoop")]
 public class SceneTest
@@ -42,6 +43,26 @@ public class SceneTest
             Assert.True(run.WaitFor("Bundle load failed, config:101_xinshoucun"), run.Log);
             Assert.DoesNotContain("Exception", run.Log);
             run.Quit();
+        }
+    }
+
+    [Fact]
+    public void CachedXmlGoneFromDiskIsFetchedAgainEachTime()
+    {
+        SharedContent.Open();
+        using var run = new PlayerRun();
+        // The entry as the server's list gives it: the published file at the run's CDN address.
+        var cached = FileManager.FindFileInfo("scenes/101_xinshoucun.xml");
+        var line = FileListUtils.FormatLine(cached.rel_pathname, cached.version_str, cached.size);
+        var info = FileListUtils.ParseFilelist("http://127.0.0.1:" + run.Port + "/cdn/share_res/", line)[cached.rel_pathname];
+        var path = Path.Combine(CacheManager.GetAssetPath(), info.rel_pathname);
+        for (int i = 0; i < 2; i++)
+        {
+            File.Delete(path);
+            var item = new DownloadItem(info, false);
+            Assert.True(SharedContent.Until(() => { item.UpdateLoading(); return item.IsDone; }));
+            Assert.Null(item.Error);
+            Assert.True(File.Exists(path));
         }
     }
 
