@@ -1,9 +1,11 @@
 /*
  * The start behaviour that the engine runs on the start scene. It makes itself App.main, relays
  * the engine messages to App's events and steps the tasks each frame; on Start it boots the base
- * managers, gets the platform configuration and starts the base loader.
+ * managers, starts the modules (OnAppInit, and OnRestart on each restart), gets the platform
+ * configuration and starts the base loader.
  */
 using System.Collections;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 
 public class AppMain : MonoBehaviour
@@ -22,7 +24,20 @@ public class AppMain : MonoBehaviour
         App.skin = new GUISkin();
         App.skin.font = new Font();
         BaseApp.Init();
+        InitModules();
         Task.Run(StartBase());
+    }
+
+    /// <summary>
+    /// Makes the modules of BaseMM and MM, calls their OnAppInit, and has every restart call the
+    /// OnRestart of each module.
+    /// </summary>
+    static void InitModules()
+    {
+        RuntimeHelpers.RunClassConstructor(typeof(BaseMM).TypeHandle);
+        RuntimeHelpers.RunClassConstructor(typeof(MM).TypeHandle);
+        foreach (var m in ModuleBase.ModuleList) m.OnAppInit();
+        BaseApp.RestartEvent += () => { foreach (var m in ModuleBase.ModuleList) m.OnRestart(); };
     }
 
     static IEnumerator StartBase()

@@ -1,24 +1,22 @@
 /*
- * Steps the tweens UTween starts on its object, one per name, each frame until they end.
+ * Runs the tweens UTween starts on its object, one per name, each in a task of its own that the
+ * object's Update steps: a new tween of the same name stops the old one, which runs its leave
+ * actions (the resets the tweens register with Task.SetLeave).
  */
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
 
 public class UTweenHost : MonoBehaviour
 {
-    readonly Dictionary<string, IEnumerator> _tweens = new Dictionary<string, IEnumerator>();
+    readonly TaskGroup _tweens = new TaskGroup();
 
     public void Play(string name, IEnumerator e)
     {
-        _tweens[name] = e;
+        _tweens.AddTask(name, e);
     }
 
     void Update()
     {
-        foreach (var name in new List<string>(_tweens.Keys))
-        {
-            if (!_tweens[name].MoveNext()) _tweens.Remove(name);
-        }
+        _tweens.Update();
     }
 }

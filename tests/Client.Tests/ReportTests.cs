@@ -6,14 +6,15 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The report rules in this process: errors raised through MyExpception reach the game endpoint
-/// once, keyed by their first 256 characters; null form values are left out; nothing is sent to
-/// the platform endpoint before its URL is set (no test here sets it).
+/// once, keyed by their first 256 characters, and once more after a restart; null form values are
+/// left out; nothing is sent to the platform endpoint before its URL is set (no test here sets it).
 /// </summary>
 [Collection("PlayerLoop")]
 public class ReportTests
@@ -70,6 +71,20 @@ public class ReportTests
         Assert.Single(sent);
         Assert.Contains("type=error", sent[0]);
         Assert.Contains("gcid=7", sent[0]);
+    }
+
+    [Fact]
+    public void ErrorIsSentAgainAfterARestart()
+    {
+        GameEndpoint();
+        // The start behaviour's module start and a restart, as AppMain.Start and Restart call them.
+        typeof(AppMain).GetMethod("InitModules", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+        var text = "[REPORT] again " + Guid.NewGuid();
+        Log.LogError(text);
+        Assert.Single(Sent(text));
+        typeof(BaseApp).GetMethod("FireRestart", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { RestartType.ChangeServer, false });
+        Log.LogError(text);
+        Assert.Equal(2, Sent(text, 2).Count);
     }
 
     [Fact]

@@ -53,4 +53,15 @@ public class TimingTest
         Assert.Null(SkillConfigManager.GetSkillConfig("none"));
         Assert.Equal(0.5f, SkillConfigManager.GetLastHitTime(null));
     }
+
+    [Fact]
+    public void PressTweenCutOffByANewOneLeavesTheScaleAtOne()
+    {
+        var go = new GameObject("press");
+        go.PlayPress();
+        SharedContent.Frame(0.05f);
+        Assert.True(go.transform.localScale.x < 1);
+        UTween.Tween(go, "PlayPress", TweenUtils.Shake(go.transform, 10, 1));
+        Assert.Equal(Vector3.one, go.transform.localScale);
+    }
 }

@@ -1,7 +1,9 @@
 /*
- * The project's additions to the UI library as static helpers and extension methods: rect
- * bounds and pointer tests, grey-out, simulated clicks, scrolling a target into view, and whether a
- * transform is active in the hierarchy.
+ * Stand-in for the project's additions to the UI library (UnityEngine.ugui_ext) as static helpers
+ * and extension methods: rect bounds and pointer tests, grey-out, simulated clicks, scrolling a
+ * target into view, and whether a transform is active in the hierarchy. It sits with the UI
+ * library's stand-in because it calls members only that stand-in has
+ * (RectTransformUtility.RelativeBounds, EventSystem.Click).
  */
 using System.Runtime.CompilerServices;
 using UnityEngine.EventSystems;
