@@ -631,13 +631,12 @@ public class SelectServerPanel : MyPanel2 {
 		}
 	}
 	private void SetStatePic(ServerInfoRegion info, GameObject stateGo) {
-		// hot of 1 and hot above 1 get different sprites, and 0 or below hides the state object.
+		// hot of 1 and hot above 1 show the state object with different sprites, and 0 or below hides it.
+		stateGo.SetActive(info.hot > 0);
 		if (info.hot == 1) {
 			mygui_ext.SetSprite (stateGo, "login/img_huobao");
 		} else if (info.hot > 1) {
 			mygui_ext.SetSprite (stateGo, "login/img_xingqu");
-		} else {
-			stateGo.SetActive(false);
 		}
 	}
 }

@@ -6,8 +6,8 @@
  *   click PATH       a touch on the UI object at PATH (a path from a root, or its unique end)
  *   type PATH TEXT   text typed into the input field at PATH
  *   key back         the back key
- *   screen           prints the active UI tree with its texts, in place of drawing it, and the
- *                    sounds playing and the clipboard's text
+ *   screen           prints the active UI tree with its texts and pictures (sprite and texture
+ *                    names), in place of drawing it, and the sounds playing and the clipboard's text
  *   wait SECONDS     lets the game run before the next command
  *   quit             ends the player (so does the end of the input)
  * The game log goes to standard output.
@@ -201,6 +201,10 @@ public static class Program
         sb.Append(' ', depth * 2).Append(go.name);
         var text = go.GetComponent<Text>();
         if (text != null && !string.IsNullOrEmpty(text.text)) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+        var image = go.GetComponent<Image>();
+        if (image != null && image.sprite != null) sb.Append(" [sprite ").Append(image.sprite.name).Append(']');
+        var raw = go.GetComponent<RawImage>();
+        if (raw != null && raw.texture != null) sb.Append(" [texture ").Append(raw.texture.name).Append(']');
         var input = go.GetComponent<InputField>();
         if (input != null) sb.Append(" [input \"").Append(input.text).Append("\"]");
         var toggle = go.GetComponent<Toggle>();

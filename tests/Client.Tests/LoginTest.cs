@@ -113,8 +113,10 @@ public class LoginTest
         Assert.Contains("server_item0\n            name \"Dawn\"\n            state", screen);
         Assert.Contains("server_item2 [disabled]\n            name \"Ember\"\n          server_item3", screen);
         run.Send("click btn_myserver");
-        screen = Until(run, "LV.12", s => s.Contains("LV.35"));
+        screen = Until(run, "LV.12", s => s.Contains("head [texture role_202]\n              level \"LV.35\""));
         Assert.Contains("name \"Grove\"", screen);
+        // Dawn's row last showed a server without a mark.
+        Assert.Contains("server_item0\n            name \"Dawn\"\n            state [sprite img_huobao]", screen);
         Assert.True(File.Exists(Path.Combine(run.DataDir, "roleserver-alice")));
         run.Send("click server_item1");
         Until(run, "name \"Grove\"");
@@ -192,6 +194,8 @@ public class LoginTest
         run.Send("click btn_change");
         Until(run, "btn_myserver");
         run.Send("click btn_myserver");
+        // The list read from the saved file shows at once; the server's reply redraws it.
+        Assert.True(run.WaitFor("server num:"), run.Log);
         var screen = Until(run, "server_item0");
         run.Quit();
         return screen;
@@ -201,6 +205,8 @@ public class LoginTest
     public void IsNewReplacesTheRoleListOtherwiseMerges()
     {
         var data = Directory.CreateTempSubdirectory("client_test").FullName;
+        // The saved settings turn the info log on, as the GM switch does.
+        File.WriteAllText(Path.Combine(data, "PlayerPrefs.txt"), "s\tconfig2\thas_open_gmt=true\n");
         MyServers(data, a => { });
         Action<JsonObject> harbor_only = a => a["characters"] = JsonNode.Parse("[{\"server_id\":\"s2\",\"level\":3,\"nick\":\"A\",\"prof\":1,\"gender\":1}]");
         var merged = MyServers(data, a => { harbor_only(a); a["is_new"] = 0; });

@@ -1,0 +1,1 @@
+Shader "obvelor/role_base2"
