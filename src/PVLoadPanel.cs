@@ -184,7 +184,8 @@ internal class PVLoadPanel : MyPanel2
     {
         // Any previous loader is skipped first so two loaders never run at once.
         ClearLoader();
-        string res_ver = BaseMM.base_loader.model.server_proxy?.res_ver;
+        ServerInfoProxy server_proxy = BaseMM.base_loader.model.server_proxy;
+        string res_ver = server_proxy != null ? server_proxy.res_ver : null;
         uint res_ver_gid = FileListUtils.ParseVer(res_ver);
         List<FileInfo> losts = CacheManager.GetLostedFiles(res_ver_gid, want_pv, false);
         _loader = new CacheLoader();

@@ -165,7 +165,7 @@ namespace resource
             if(item == null)
             {
                 item = _cache.Get(info.rel_pathname);
-                // Destroyed items are replaced. is_fastest takes effect only when an item is
+                // Destroyed items are replaced. is_high_pri takes effect only when an item is
                 // created here, not for an item that is already cached.
                 if (item == null || item.HasDestroy)
                 {

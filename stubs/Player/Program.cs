@@ -12,8 +12,7 @@
  *   quit             ends the player (so does the end of the input)
  * The game log goes to standard output.
  * Options: --assets DIR (the Assets folder), --streaming DIR (the streaming assets, default
- * Assets/StreamingAssets), --data DIR (the device's data folder), --size WxH (the screen, default
- * 1280x720).
+ * Assets/StreamingAssets), --data DIR (the device's data folder). The screen is 1280x720.
  */
 using System;
 using System.Collections.Concurrent;
@@ -35,24 +34,16 @@ public static class Program
     public static int Main(string[] args)
     {
         string assets = "Assets", streaming = null, data = Path.Combine(Path.GetTempPath(), "player_data");
-        int width = 1280, height = 720;
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             if (args[i] == "--assets") assets = args[i + 1];
             else if (args[i] == "--streaming") streaming = args[i + 1];
             else if (args[i] == "--data") data = args[i + 1];
-            else if (args[i] == "--size")
-            {
-                var wh = args[i + 1].Split('x');
-                width = int.Parse(wh[0]);
-                height = int.Parse(wh[1]);
-            }
         }
         assets = Path.GetFullPath(assets);
         data = Path.GetFullPath(data);
         streaming = Path.GetFullPath(streaming ?? Path.Combine(assets, "StreamingAssets"));
         Application.Configure(assets, streaming, data, Path.Combine(data, "cache"));
-        Screen.SetResolution(width, height, true);
 
         // The start scene.
         var cam = new GameObject("Main Camera");

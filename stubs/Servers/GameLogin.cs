@@ -1,6 +1,6 @@
 /*
- * The game login server (POST /login, the client's 15 form fields) and the proxy the game
- * connects to after it (GET /proxy). The login answers from data/servers.json and
+ * Stand-in for the game login server (POST /login, the client's 15 form fields) and the proxy
+ * the game connects to after it (GET /proxy). The login answers from data/servers.json and
  * data/accounts.json: err_id 0 with the account's pid, the server's config id (voucher_aid), a
  * session token and this server's host and port as the proxy; 404 with the maintenance note of a
  * server in maintenance; another err_id with its message for a refused login (a missing field, a

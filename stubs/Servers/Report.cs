@@ -1,5 +1,5 @@
 /*
- * The two report endpoints: POST /report/platform (system info, start-up phases, crashes, log
+ * Stand-in for the two report endpoints: POST /report/platform (system info, start-up phases, crashes, log
  * dumps) and POST /report/game (errors, game state). Each posted form is appended to
  * report_<platform|game>.txt in the --out folder, one record a line as a JSON object of its fields.
  */

@@ -1,5 +1,5 @@
 /*
- * The server-list server (/servlist.php) and the character-info server
+ * Stand-in for the server-list server (/servlist.php) and the character-info server
  * (/tools/getCharacterInfo.php), answering from data/servers.json (the servers with their ids,
  * titles, open flags, hot marks and maintenance notes, and the page size) and data/accounts.json
  * (the accounts with their characters):

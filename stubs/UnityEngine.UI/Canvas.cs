@@ -12,7 +12,6 @@ namespace UnityEngine
     public partial class Canvas : Behaviour
     {
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
     }
 
     public partial class CanvasGroup : Component
@@ -25,7 +24,6 @@ namespace UnityEngine
     {
         float m_Alpha = 1f;
         public void SetAlpha(float alpha) { m_Alpha = alpha; }
-        public float GetAlpha() { return m_Alpha; }
     }
 
     public struct UIVertex

@@ -24,7 +24,6 @@ namespace UnityEngine.UI
         public virtual Color color { get { return m_Color; } set { m_Color = value; SetVerticesDirty(); } }
         public virtual Material material { get; set; }
         public RectTransform rectTransform { get { return transform as RectTransform; } }
-        public CanvasRenderer canvasRenderer { get { return GetComponent<CanvasRenderer>(); } }
 
         /// <summary>
         /// The mesh of the last rebuild.

@@ -1,12 +1,12 @@
 /*
  * Stand-in for the engine UI library's controls (UnityEngine.UI) as this project customised it:
  * Selectable, Button, Toggle, ToggleGroup, InputField and ScrollRect. Besides their stock work
- * (a button's click runs its listeners, a toggle in a group switches the others off, an input
- * field holds its text), the controls send the project's UI events to the nearest
- * IUIEventListener: "Down"/"Up" from every interactable control, "Click" from buttons and
- * toggles, "Change" when a toggle changes (from its group, with the toggle as item, when it is
- * switched on in a group) and when an input field ends editing. ToggleGroup adds
- * SelectItemById/GetSelectedItem and remembers each group's selection in the private s_sel_map.
+ * (a toggle in a group switches the others off, an input field holds its text), the controls
+ * send the project's UI events to the nearest IUIEventListener: "Down"/"Up" from every
+ * interactable control, "Click" from buttons and toggles, "Change" when a toggle changes (from its
+ * group, with the toggle as item, when it is switched on in a group) and when an input field ends
+ * editing. ToggleGroup adds SelectItemById/GetSelectedItem and remembers each group's selection
+ * in the private s_sel_map.
  */
 using System.Collections;
 using System.Collections.Generic;
@@ -42,15 +42,9 @@ namespace UnityEngine.UI
 
     public partial class Button : Selectable, IPointerClickHandler
     {
-        public class ButtonClickedEvent : UnityEvent { }
-
-        ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
-        public ButtonClickedEvent onClick { get { return m_OnClick; } set { m_OnClick = value; } }
-
         public virtual void OnPointerClick(PointerEventData eventData)
         {
             if (!IsInteractable()) return;
-            m_OnClick.Invoke();
             SendUIEvent("Click", eventData);
         }
     }

@@ -1,6 +1,6 @@
 /*
  * Stand-in for the engine's UnityEvent (UnityEngine.Events), which the UI controls use for their
- * onClick, onValueChanged and onEndEdit: a list of listeners that Invoke calls in order.
+ * onValueChanged and onEndEdit: a list of listeners that Invoke calls in order.
  */
 using System.Collections.Generic;
 
@@ -8,14 +8,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-
-    public class UnityEvent
-    {
-        readonly List<UnityAction> m_Calls = new List<UnityAction>();
-        public void AddListener(UnityAction call) { m_Calls.Add(call); }
-        public void RemoveListener(UnityAction call) { m_Calls.Remove(call); }
-        public void Invoke() { foreach (var c in m_Calls.ToArray()) c(); }
-    }
 
     public class UnityEvent<T0>
     {

@@ -9,9 +9,7 @@ namespace UnityEngine
 {
     public partial class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
-
-        internal string className { get; private set; }
+        public AndroidJavaObject(string className, params object[] args) { }
 
         public void CallStatic(string methodName, params object[] args) { }
 

@@ -11,7 +11,6 @@ namespace UnityEngine
 
         public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
         public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
         public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
 
@@ -19,13 +18,6 @@ namespace UnityEngine
         {
             m_Extents = (max - min) * 0.5f;
             m_Center = min + m_Extents;
-        }
-
-        public void Encapsulate(Vector3 point)
-        {
-            var a = min; var b = max;
-            SetMinMax(new Vector3(Mathf.Min(a.x, point.x), Mathf.Min(a.y, point.y), Mathf.Min(a.z, point.z)),
-                new Vector3(Mathf.Max(b.x, point.x), Mathf.Max(b.y, point.y), Mathf.Max(b.z, point.z)));
         }
 
         public override string ToString() { return string.Format("Center: {0}, Extents: {1}", m_Center, m_Extents); }

@@ -63,7 +63,6 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { Set(key, value ?? ""); }
         public static void SetInt(string key, int value) { Set(key, value); }
-        public static void SetFloat(string key, float value) { Set(key, value); }
 
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue)
@@ -87,17 +86,6 @@ namespace UnityEngine
         }
 
         public static bool HasKey(string key) { return Values.ContainsKey(key); }
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key)) s_Dirty = true;
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            s_Dirty = true;
-        }
 
         /// <summary>Writes the values to disk when any changed since the last save.</summary>
         public static void Save()

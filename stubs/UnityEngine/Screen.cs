@@ -1,17 +1,11 @@
 /*
- * Stand-in for the engine's Screen: the size of the display, which the host sets.
+ * Stand-in for the engine's Screen: the size of the display, 1280x720.
  */
 namespace UnityEngine
 {
     public static partial class Screen
     {
-        public static int width { get; private set; } = 1280;
-        public static int height { get; private set; } = 720;
-
-        public static void SetResolution(int width, int height, bool fullscreen)
-        {
-            Screen.width = width;
-            Screen.height = height;
-        }
+        public static int width { get; } = 1280;
+        public static int height { get; } = 720;
     }
 }

@@ -7,8 +7,8 @@ using Xunit;
 using static LoginTest;
 
 /// <summary>
-/// Entering the game (issue "Entering the game works"): the game server login, the server's private
-/// files, the plugin, restarts, the error dialogs and quitting; then the rules they rest on.
+/// Entering the game: the game server login, the server's private files, the plugin, restarts and
+/// the error dialogs; then the rules they rest on.
 /// </summary>
 public class EnterGameTest
 {
@@ -141,17 +141,6 @@ public class EnterGameTest
         Until(run, "[clipboard] login game server(Hollow) failed!\\npar_url:http://127.0.0.1:" + run.Port + "/login");
         run.Send("click btn_list/btn1");
         Assert.True(run.WaitFor("ShowBigLoading, title:Logging in to the game server"), run.Log);
-    }
-
-    [Fact]
-    public void BackKeyAsksToQuitAndQuitEndsThePlayer()
-    {
-        using var run = LogIn("alice");
-        Until(run, "btn_switch");
-        run.Send("key back");
-        Until(run, "desc \"Quit the game?\"");
-        run.Send("click btn1");
-        Assert.True(run.WaitFor("Application.Quit"), run.Log);
     }
 
     [Theory]

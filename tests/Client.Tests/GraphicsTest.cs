@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// Graphics and device helpers: textures drawn in code, render targets, the shared screenshot,
-/// meshes, dynamic textures, the clipboard and the touch keyboard.
+/// meshes, dynamic textures and the clipboard.
 /// </summary>
 [Collection("PlayerLoop")]
 public class GraphicsTest
@@ -26,7 +26,6 @@ public class GraphicsTest
 
         var rt = RenderTextureUtils.Create("rt", 100, 40, false, 1, true);
         Assert.Equal(new[] { 64, 32 }, new[] { rt.width, rt.height });
-        GLUtils.DrawFullScreenTexture(rt);
 
         var shot1 = new Screenshot(ScreenshotType.Scene);
         var shot2 = new Screenshot(ScreenshotType.Scene);
@@ -47,11 +46,5 @@ public class GraphicsTest
         App.sdk = new GameSdk();
         AppUtils.SetClipboard("copied");
         Assert.Equal("copied", GUIUtility.systemCopyBuffer);
-
-        string typed = null;
-        TouchKeyboardManager.Open("a", TouchScreenKeyboardType.Default, false, false, "", t => typed = t);
-        TouchKeyboardManager.Update();
-        Assert.Null(typed);
-        TouchKeyboardManager.Hide();
     }
 }

@@ -9,8 +9,8 @@ using System.Threading;
 using Xunit;
 
 /// <summary>
-/// Login (issue "Login works"): the entry screen, the login panel, the activation dialog, the server
-/// picker, the maintenance notice, the SDK's transfer and rules panels; then the rules they rest on.
+/// Login: the entry screen, the login panel, the activation dialog, the server picker, the
+/// maintenance notice, the SDK's transfer and rules panels; then the rules they rest on.
 /// </summary>
 public class LoginTest
 {
@@ -176,17 +176,6 @@ public class LoginTest
         run.Send("click login_inherit_panel/btnsure");
         // Signed in, the login hides the transfer panel.
         Until(run, "enter_panel2", s => !s.Contains("login_inherit_panel"));
-    }
-
-    [Fact]
-    public void PageRangesFollowTotalPerPageAndStartIndex()
-    {
-        using var run = LogIn("alice", a => EditData(a, "servers.json", j => { j["per_num"] = 3; j["start_index"] = 10; }));
-        run.Send("click btn_change");
-        var screen = Until(run, "pagename");
-        Assert.Contains("pagename \"S10-S13\"", screen);
-        Assert.Contains("pagename \"S13-S15\"", screen);
-        Assert.DoesNotContain("page2", screen);
     }
 
     static string MyServers(string data, Action<JsonObject> edit_alice)

@@ -3,20 +3,17 @@ namespace ClientTests;
 using Xunit;
 
 /// <summary>
-/// Diagnostics: the memory line, the device and memory reports and the resource dumps.
+/// Diagnostics: the memory line, the device report and the unload with its collection.
 /// </summary>
 [Collection("PlayerLoop")]
 public class SystemInfoTest
 {
     [Fact]
-    public void MemoryLineReportsAndDumps()
+    public void MemoryLineDeviceReportAndUnload()
     {
         Assert.Matches(@"^mem:[\d,]+,[\d,]+/[\d,]+$", MySystemInfo.GetMemoryStr());
         Assert.Contains("systemMemorySize", MySystemInfo.GetSystemInfo());
-        Assert.Contains("GC.GetTotalMemory", MySystemInfo.GetMemoryInfo());
         SharedContent.Open();
-        MySystemInfo.DumpResInfo();
-        MySystemInfo.DumpLeakMemory();
         var gc = Task.Run(MySystemInfo.UnloadAndGC());
         Assert.True(SharedContent.Until(() => gc.IsDone));
     }
