@@ -238,10 +238,10 @@ namespace resource
 					return false;
 				}
 
-				// 移到完整列表中. The maps take a local copy, as InitCache reads it after a restart;
+				// 移到完整列表中. The maps take the entry as InitCache reads it back after a restart;
 				// the shared entry keeps its server basepath for a later download.
-				var local = new FileInfo { basepath = "file:///" + _asset_path, rel_pathname = rel_pathname,
-					version_str = info.version_str, size = info.size, valid = true };
+				var local = FileListUtils.ParseFilelist ("file:///" + _asset_path, FileListUtils.FormatLine (rel_pathname, info.version_str, info.size)) [rel_pathname];
+				local.valid = true;
 				info.lost_type = LostType.None;
 				_losted_map.Remove (rel_pathname);
 				_cached_map [rel_pathname] = local;
