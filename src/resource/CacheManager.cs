@@ -240,7 +240,8 @@ namespace resource
 
 				// 移到完整列表中. The maps take the entry as InitCache reads it back after a restart;
 				// the shared entry keeps its server basepath for a later download.
-				var local = FileListUtils.ParseFilelist ("file:///" + _asset_path, FileListUtils.FormatLine (rel_pathname, info.version_str, info.size)) [rel_pathname];
+				var sss = FileListUtils.FormatLine(info.rel_pathname, info.version_str, info.size);
+				var local = FileListUtils.ParseFilelist ("file:///" + _asset_path, sss) [rel_pathname];
 				local.valid = true;
 				info.lost_type = LostType.None;
 				_losted_map.Remove (rel_pathname);
@@ -249,7 +250,6 @@ namespace resource
 
 				// 统计文件列表
 				fname = GetLocalFilelistName ();
-				var sss = FileListUtils.FormatLine(info.rel_pathname, info.version_str, info.size);
 				File.AppendAllText(fname, sss);
 			}
 
