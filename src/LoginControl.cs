@@ -149,9 +149,12 @@ public class LoginControl : Control {
 
 	/// <summary>
 	/// The server is saved before the account check, so it is remembered even when the login screen
-	/// is shown instead. cur_server must be set before this call.
+	/// is shown instead. cur_server must be set before this call. Nothing is entered while the
+	/// activation check runs.
 	/// </summary>
 	public void EnterGame () {
+		if (_task_jhm != null && _task_jhm.IsRunning)
+			return;
 		model.SaveLastServer (model.cur_server.server_id);
 		if (model.account_info == null) {
 			Log.LogInfo ("account is null");

@@ -66,14 +66,15 @@ public static class UIChain
     }
 
     /// <summary>
-    /// Drops the hits on a panel that a panel above covers (see IsTopActive), so it gets no touch.
+    /// Drops the hits on a panel whose canvas is off or that a panel above covers (see IsTopActive),
+    /// so it gets no touch.
     /// </summary>
     static void DropCovered(List<RaycastResult> list)
     {
         list.RemoveAll(r =>
         {
             var b = r.gameObject.GetComponentInParent<PanelInfoBehaviour>();
-            return b != null && b.info != null && !IsTopActive(b.info.panel) && IsTopActive_ret == 3;
+            return b != null && b.info != null && !IsTopActive(b.info.panel) && IsTopActive_ret >= 2;
         });
     }
 

@@ -56,7 +56,10 @@ public class EnterGameTest
         // Grove's data path is p2: entering it needs a new session. (A restart waits for 3 s of play.)
         run.Send("wait 3");
         run.Send("click simple_alert/btn1");
-        Until(run, "enter_panel2");
+        // The login panel covers the entry panel again until the account enters.
+        Until(run, "login_panel");
+        run.Send("click btn_enter");
+        Until(run, "enter_panel2", s => !s.Contains("login_panel"));
         Pick(run, "page1", "server_item0");
         run.Send("click btn_start");
         Until(run, "Please restart the game to enter this server.");

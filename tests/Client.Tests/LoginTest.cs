@@ -91,6 +91,8 @@ public class LoginTest
     public void ActivationDialogRefusesCodesAndKeepsTheGameClosed()
     {
         using var run = LogIn("alice", a => EditData(a, "platform.json", j => j["active_url"] = "{base}/active.php"));
+        // Start pressed before the dialog shows enters nothing either.
+        run.Send("click btn_start");
         Until(run, "请输入您的激活码");
         run.Send("click btn_list/btn2");
         run.Send("wait 1");
@@ -99,7 +101,8 @@ public class LoginTest
         var screen = Until(run, "Wrong activation code.");
         Assert.DoesNotContain("The account is not activated.", screen);
         run.Send("click btn_start");
-        Assert.False(run.WaitFor("GamePlugins started", 5), run.Log);
+        run.WaitFor("GamePlugins started", 5);
+        Assert.DoesNotContain("GamePlugins started", run.Log);
         Assert.Contains("请输入您的激活码", run.Screen());
     }
 
@@ -167,6 +170,7 @@ public class LoginTest
         var pwd = shown.Match(Until(run, "text_pass", shown.IsMatch)).Groups[1].Value;
         // The new device: the transfer panel signs that account in. (A restart waits for 3 s of play.)
         run.Send("wait 3");
+        run.Send("key back");
         run.Send("click simple_alert/btn1");
         Until(run, "btn_inherit");
         run.Send("click btn_inherit");

@@ -64,10 +64,9 @@ public class ReportJobTest
     [Fact]
     public void ReportBarButtonSendsTheLogs()
     {
-        using (var run = new PlayerRun())
+        using (var run = LoginTest.LogIn("alice"))
         {
-            Records(run, "platform", "\"show_enter_panel\"");
-            for (int i = 0; i < 50 && !run.Screen().Contains("enter_panel2"); i++) Thread.Sleep(100);
+            LoginTest.Until(run, "enter_panel2", s => !s.Contains("login_panel"));
             for (int i = 0; i < 6; i++) run.Send("click logo");
             Assert.Contains("btn_report", run.Screen());
             run.Send("click btn_report");
