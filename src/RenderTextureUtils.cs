@@ -37,6 +37,8 @@ public static class RenderTextureUtils {
     public static RenderTexture Create(string name, int width, int height, bool truecolor = false,  float scale = 1f, bool pow_of_two = false, bool useMipMap = false) {
         if(!SystemInfo.supportsRenderTextures) return null;
         
+        width = Mathf.Max(1, (int)(width * scale));
+        height = Mathf.Max(1, (int)(height * scale));
         if(pow_of_two) {
             // Non-power-of-two sizes are halved and then rounded up to a power of two, so 100
             // becomes NextPowerOfTwo(50) = 64.

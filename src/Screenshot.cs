@@ -69,5 +69,7 @@ public class Screenshot {
 	}
 
 	static void Destroy() {
+		Object.Destroy(_rt);
+		_rt = null;
 	}
 }

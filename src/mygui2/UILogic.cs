@@ -1917,7 +1917,7 @@ namespace mygui2
 			{
 				// Reports nothing until Preload has created a pack.
 				var info = map.GetOrCreate("UILogic.Preload");
-				_preload_pack.CollectResUse(info);
+				((ResPack)_preload_pack).CollectResUse(info);
 			}
 		}
 

@@ -6,7 +6,7 @@ using Xunit;
 
 /// <summary>
 /// Objects built from bundles: a sound, a light-map texture, a prefab, a character with its
-/// materials, and shaders by name.
+/// materials, and shaders by name; the use of the preloaded panels' bundles.
 /// </summary>
 [Collection("PlayerLoop")]
 public class BundleTest
@@ -35,5 +35,24 @@ public class BundleTest
         Assert.True(AnimatBundle.ChangeToAlpha(body));
         Assert.Equal("Transparent/ZTest (Double Side)", body.sharedMaterial.shader.name);
         Assert.Equal("Mobile/Diffuse", ShaderManager.CreateMaterial("Diffuse").shader.name);
+    }
+
+    [Fact]
+    public void PreloadedPanelsReportTheirBundlesInUse()
+    {
+        SharedContent.Open();
+        // After a frame the list of logics is read again, with the new panel.
+        SharedContent.Frame(0);
+        var panel = new LoginRulePanel { need_preload = true };
+        mygui2.UILogic.Preload();
+        var ui = BundleManager.GetBundle<UIBundle2>("ui_login_rule_panel");
+        Assert.True(SharedContent.Until(() => ui.IsDone));
+        // Once read, the bundle's objects count as in use.
+        Assert.NotNull(DownloadManager.GetDownload("ui_login_rule_panel").AllObjs);
+        var map = new ResUseMap();
+        mygui2.UILogic.CollectResUse(map);
+        mygui2.UILogic.ClearPreload();
+        Assert.NotEmpty(map.GetOrCreate("UILogic.Preload").GetObjs());
+        System.GC.KeepAlive(panel);
     }
 }

@@ -26,13 +26,18 @@ public class GraphicsTest
 
         var rt = RenderTextureUtils.Create("rt", 100, 40, false, 1, true);
         Assert.Equal(new[] { 64, 32 }, new[] { rt.width, rt.height });
+        rt = RenderTextureUtils.Create("rs", 100, 60, false, 0.5f, false);
+        Assert.Equal(new[] { 50, 30 }, new[] { rt.width, rt.height });
 
         var shot1 = new Screenshot(ScreenshotType.Scene);
         var shot2 = new Screenshot(ScreenshotType.Scene);
         Assert.NotNull(shot1.Texture);
         Assert.Same(shot1.Texture, shot2.Texture);
+        var first = shot1.Texture;
         shot1.Release();
         shot2.Release();
+        // The last release lets the capture go; the next handle takes a new one.
+        Assert.NotSame(first, new Screenshot(ScreenshotType.Scene).Texture);
 
         var mesh = new Mesh { colors = new Color[3] };
         MeshUtils.ClearUnusedDatasForAnimat(mesh);
