@@ -30,7 +30,7 @@ namespace GamePlugins
             // The game's scene takes the place of the login screens.
             mygui2.MyPanel2.HideByLeaveScene();
             BaseMM.big_loading.HideBigLoading();
-            _screen = new SimpleAlert
+            _screen = new GameScreen
             {
                 txt_desc = string.Format(Lang.GetString("game_started"), m.account_region.account, m.server_region.title),
                 txt1 = Lang.GetString("game_change_server"),
@@ -66,6 +66,17 @@ namespace GamePlugins
                 }
                 yield return 2000;
             }
+        }
+    }
+
+    /// <summary>
+    /// The game's screen is no dialog: the back key passes it by, on to the base's quit prompt.
+    /// </summary>
+    class GameScreen : SimpleAlert
+    {
+        public override bool OnPressBack()
+        {
+            return false;
         }
     }
 }

@@ -9,6 +9,8 @@
  *   screen           prints the active UI tree with its texts and pictures (sprite and texture
  *                    names), in place of drawing it, and the sounds playing and the clipboard's text
  *   wait SECONDS     lets the game run before the next command
+ *   pause SECONDS    the app goes to the background (it loses focus and is paused) for that time,
+ *                    with no frames run, then comes back
  *   quit             ends the player (so does the end of the input)
  * The game log goes to standard output.
  * Options: --assets DIR (the Assets folder), --streaming DIR (the streaming assets, default
@@ -104,6 +106,13 @@ public static class Program
                 return -1;
             case "wait":
                 return double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture);
+            case "pause":
+                PlayerLoop.SendFocus(false);
+                PlayerLoop.SendPause(true);
+                Thread.Sleep(TimeSpan.FromSeconds(double.Parse(parts[1], System.Globalization.CultureInfo.InvariantCulture)));
+                PlayerLoop.SendPause(false);
+                PlayerLoop.SendFocus(true);
+                return 0;
             case "key":
                 if (parts.Length > 1 && parts[1] == "back") Input.PressKey(KeyCode.Escape);
                 else Console.WriteLine("unknown key: " + line);

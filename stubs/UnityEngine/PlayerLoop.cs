@@ -67,6 +67,8 @@ namespace UnityEngine
 
         public static void SendFocus(bool focus) { SendAll("OnApplicationFocus", focus); }
 
+        public static void SendPause(bool pause) { SendAll("OnApplicationPause", pause); }
+
         /// <summary>Sends OnApplicationQuit to every script, as the engine does before it exits.</summary>
         public static void SendQuit() { SendAll("OnApplicationQuit"); }
 

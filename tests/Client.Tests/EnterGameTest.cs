@@ -53,6 +53,15 @@ public class EnterGameTest
         Assert.True(run.WaitFor("GamePlugins started, account:alice, server:Harbor(s2), proxy:127.0.0.1:" + run.Port), run.Log);
         Until(run, "desc \"alice is playing on Harbor.\"");
         Assert.True(File.Exists(Path.Combine(run.DataDir, "assets", "game_data", "server_info.txt")));
+        // Sent to the background and back.
+        run.Send("pause 1");
+        foreach (var line in new[] { "OnAppFocus, focus=False", "OnAppPause, pause=True", "OnAppPause, pause=False", "OnAppFocus, focus=True" })
+            Assert.True(run.WaitFor(line), run.Log);
+        // The game's screen is no dialog: back asks to quit, and Cancel goes on playing.
+        run.Send("key back");
+        Assert.Contains("desc \"alice is playing on Harbor.\"", Until(run, "Quit the game?"));
+        run.Send("click btn3");
+        Until(run, "alice is playing on Harbor.", s => !s.Contains("Quit the game?"));
         // Grove's data path is p2: entering it needs a new session. (A restart waits for 3 s of play.)
         run.Send("wait 3");
         run.Send("click simple_alert/btn1");
