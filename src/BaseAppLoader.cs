@@ -387,6 +387,7 @@ public static class BaseAppLoader
 					});
 				}
 				BaseAppLoader._filelist_error = loader.DetailError;
+				loader.Dispose();
 				yield break;
 			}
 			global::Log.LogInfo("Load complete, save filelist & version, pathname:{0}", new object[]

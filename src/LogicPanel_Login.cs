@@ -120,11 +120,12 @@ public class LoginEnterPanel : MyPanel2 {
 			m_defaultServer = model.last_Server;
 		}
 		// With neither a last nor a recent server there is nothing to enter, so start is hidden.
-		// Otherwise the server is stored in model.cur_server before updateview reads it from
-		// there.
+		// Otherwise start is shown and the server is stored in model.cur_server before updateview
+		// reads it from there.
 		if (m_defaultServer == null) {
 			m_startGo.SetActive(false);
 		} else {
+			m_startGo.SetActive(true);
 			model.cur_server = m_defaultServer;
 			updateview(); 
 			PlayEffect("34071480", m_startGo, Vector2.zero, 0f, -5);

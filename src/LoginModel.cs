@@ -215,10 +215,10 @@ public class LoginModel:Model
 				ServerPageinfo spage = new ServerPageinfo();
 
 				int startindex = i*per_num + server_Pageinfo.start_index;
-				int endindex = (i+1)*per_num + server_Pageinfo.start_index;
+				int endindex = (i+1)*per_num + server_Pageinfo.start_index - 1;
 
 				// Only the last page is clamped. With start_index 1, total 25 and per 10, the
-				// pages span 1–11, 11–21 and 21–31, and the last one is cut to 21–25.
+				// pages span 1–10, 11–20 and 21–30, and the last one is cut to 21–25.
 				if(endindex > total_num+server_Pageinfo.start_index-1)
 				{
 					endindex = total_num+server_Pageinfo.start_index-1;

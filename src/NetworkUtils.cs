@@ -17,7 +17,7 @@ public static class NetworkUtils
     public static AddressFamily GetIpType(string ipstr) {
         if(ipstr != null) {
 	        if(Regex.IsMatch(ipstr, @"^[\d\.]+$")) return AddressFamily.InterNetwork;
-			if(Regex.IsMatch(ipstr, @"^[a-zA-Z0-9:]+$")) return AddressFamily.InterNetworkV6;
+			if(Regex.IsMatch(ipstr, @"^[a-fA-F0-9]*:[a-fA-F0-9:]*$")) return AddressFamily.InterNetworkV6;
         }
 		return AddressFamily.Unknown;
 	}

@@ -28,6 +28,7 @@ public class WWWLoaderEx : IProgress
     bool _has_user_url = false;
 
     string _used_url;
+    string _used_host;
 
     int _retry;
     private float _last_time = 0;
@@ -165,8 +166,6 @@ public class WWWLoaderEx : IProgress
 
     bool StartLoad(bool is_first = false, bool prefer_url = false)
     {
-        string final_host = null;
-
         if (is_first || _retry >= max_retry)
         {
             if (is_first && prefer_url)
@@ -178,15 +177,15 @@ public class WWWLoaderEx : IProgress
             }
             else if (!_has_use_ip && _param_ip != null)
             {
-                _used_url = NetworkUtils.ReplaceHost2Ip(_param_url, _param_ip, out final_host);
+                _used_url = NetworkUtils.ReplaceHost2Ip(_param_url, _param_ip, out _used_host);
                 _has_use_ip = true;
-                _used_url = _used_url.Replace("https:", "http:");
                 if (enable_info)
-                    Log.LogInfo("WWWLoaderEx.StartLoad, use ip. _param_url:{0}, _param_ip:{1}, _used_url:{2}, host:{3}", _param_url, _param_ip, _used_url, final_host);
+                    Log.LogInfo("WWWLoaderEx.StartLoad, use ip. _param_url:{0}, _param_ip:{1}, _used_url:{2}, host:{3}", _param_url, _param_ip, _used_url, _used_host);
             }
             else if (!_has_user_url)
             {
                 _used_url = _param_url;
+                _used_host = null;
                 _has_user_url = true;
                 if (enable_info)
                     Log.LogInfo("WWWLoaderEx.StartLoad, use url. _param_url:{0}", _param_url);
@@ -203,6 +202,7 @@ public class WWWLoaderEx : IProgress
         _last_prog = 0;
         _time_start = TimeNow;
         _cur_url = _used_url;
+        Dispose();
 
         if (_retry > 1 && _cur_url.StartsWith("http"))
         {
@@ -211,16 +211,16 @@ public class WWWLoaderEx : IProgress
         }
 
 
-        if (final_host != null || _param_form != null)
+        if (_used_host != null || _param_form != null)
         {
-            if (final_host == null)
+            if (_used_host == null)
             {
                 _www = new UnityEngine.WWW(_cur_url, _param_form);
             }
             else
             {
                 var headers = new System.Collections.Generic.Dictionary<string, string>();
-                headers.Add("host", final_host);
+                headers.Add("host", _used_host);
                 _www = new UnityEngine.WWW(_cur_url, _param_form == null ? null : _param_form.data, headers);
             }
 

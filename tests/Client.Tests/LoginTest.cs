@@ -112,7 +112,7 @@ public class LoginTest
         using var run = LogIn("alice");
         run.Send("click btn_change");
         var screen = Until(run, "server_item3");
-        Assert.Contains("pagename \"S1-S5\"", screen);
+        Assert.Contains("pagename \"S1-S4\"", screen);
         Assert.Contains("pagename \"S5-S6\"", screen);
         Assert.Contains("server_item0\n            name \"Dawn\"\n            state", screen);
         Assert.Contains("server_item2 [disabled]\n            name \"Ember\"\n          server_item3", screen);
