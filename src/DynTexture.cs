@@ -42,6 +42,9 @@ public class DynTexture : IDynTexture
 
         _res_id = res_id;
         _bundle = BundleManager.GetBundle<SingleBundle>(res_id, is_fastest);
+        // Cleared so that Texture returns null until the new bundle finishes, or when it failed,
+        // instead of the previous id's texture.
+        _tex = null;
 
         if (_bundle.IsDone)
         {
@@ -50,9 +53,6 @@ public class DynTexture : IDynTexture
         }
 
         _bundle.item.SetCallback(OnLoadComplete);
-        // Cleared so that Texture returns null until the new bundle finishes, instead of the
-        // previous id's texture.
-        _tex = null;
     }
 
     void OnLoadComplete(DownloadItem item)
@@ -75,7 +75,7 @@ public class DynTexture : IDynTexture
             }
         }
         // Listeners fire even on error. Texture then keeps its previous value, which is null after
-        // a pending Load.
+        // a Load of a new id.
         if (_event != null)
         {
             _event();

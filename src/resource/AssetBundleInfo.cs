@@ -92,8 +92,7 @@ namespace resource
                 // Loaded lazily: the bundle's mainAsset is tried first and an asset named main is
                 // the fallback; a null result is not remembered, so the next read asks the bundle
                 // again.
-                if (_main_obj == null) {
-                    AssertHasAB("MainObj");
+                if (_main_obj == null && AssertHasAB("MainObj")) {
                     _main_obj = _ab.mainAsset;
                     if (_main_obj == null)
                         _main_obj = _ab.Load("main");
@@ -144,8 +143,8 @@ namespace resource
                     _obj_dict = new Dictionary<string, UnityEngine.Object>();
                 UnityEngine.Object obj;
                 if (!_obj_dict.TryGetValue(name, out obj)) {
-                    AssertHasAB(name);
-                    obj = _ab.Load(name);
+                    if (AssertHasAB(name))
+                        obj = _ab.Load(name);
                     if (obj != null) {
                         SetHideFlags(obj);
                     }
@@ -171,7 +170,9 @@ namespace resource
                     _obj_dict = new Dictionary<string, UnityEngine.Object>();
                 _obj_dict.Add(name, obj);
             }
-            SetHideFlags(obj);
+            if (obj != null) {
+                SetHideFlags(obj);
+            }
         }
 
         /// <summary>
@@ -180,8 +181,7 @@ namespace resource
         /// </summary>
         public AssetBundleRequest LoadAsync(string name, System.Type type)
         {
-            AssertHasAB(name);
-            var req = _ab.LoadAsync(name, type);
+            var req = AssertHasAB(name) ? _ab.LoadAsync(name, type) : null;
 
             if (req == null) {
                 Log.LogError("LoadAsync failed, name:{0}, type:{1}, _name:{2}",
@@ -191,12 +191,14 @@ namespace resource
             return req;
         }
 
-        private void AssertHasAB(string name2)
+        private bool AssertHasAB(string name2)
         {
             if (_ab == null) {
                 Log.LogError("[REPORT]AssetHasAB failed!, _name:{0}, _has_unload_ab:{1}, name2:{2}",
                     _name, _has_unload_ab, name2);
+                return false;
             }
+            return true;
         }
 
         private void SetHideFlags(UnityEngine.Object obj)

@@ -201,6 +201,11 @@ namespace resource
 					break;
 				yield return null;
 			}
+			// After Skip, the loaders still busy in the slots are let go.
+			foreach (var info_i in infos) {
+				if (info_i != null)
+					info_i.loader.Dispose();
+			}
 			yield break;
 		}
 	}

@@ -97,7 +97,7 @@ namespace resource
             if (_info != null) sb.AppendFormat(", rel_pathname:{0}", _info.rel_pathname);
             if (_cfg != null)
             {
-                sb.AppendFormat(", is_ab:{0}, async:{1}{2}",
+                sb.AppendFormat(", is_ab:{0}, async:{1}{2}{3}",
                     _cfg.is_ab,
                     _cfg.load_file_sync ? 0 : 1,
                     _cfg.load_ab_async ? 1 : 0,

@@ -145,7 +145,7 @@ namespace resource
                 if (is_url)
                 {
                     item = _cache.Get(name);
-                    if (item == null)
+                    if (item == null || item.HasDestroy)
                     {
                         info = fi = new FileInfo();
                         fi.basepath = "";
@@ -162,7 +162,7 @@ namespace resource
                 }
             }
 
-            if(item == null)
+            if(item == null || item.HasDestroy)
             {
                 item = _cache.Get(info.rel_pathname);
                 // Destroyed items are replaced. is_high_pri takes effect only when an item is

@@ -160,11 +160,11 @@ namespace resource
 				}
 
 				// ++n passes 100 on the 101st entry, so the coroutine yields at most once per 101
-				// entries, and only when FrameTime.IsFrameTimeout is false.
+				// entries, and only when FrameTime.IsFrameTimeout is true.
 				if(++n > 100)
 				{
 					n = 0;
-					if(!FrameTime.IsFrameTimeout)
+					if(FrameTime.IsFrameTimeout)
 						yield return null;
 				}
 			}

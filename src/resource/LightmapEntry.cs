@@ -136,9 +136,10 @@ namespace resource
         }
 
         /// <summary>
-        /// Adds the range start to every MeshRenderer's lightmapIndex, inactive ones included,
-        /// turning local indices into indices of the shared table; running it twice on one object
-        /// shifts them twice. Example: with data_start 4, index 1 becomes 5.
+        /// Adds the range start to every light-mapped MeshRenderer's lightmapIndex, inactive ones
+        /// included, turning local indices into indices of the shared table; an index outside the
+        /// table, such as -1 or 255 for no light map, is left as it is. Running it twice on one
+        /// object shifts them twice. Example: with data_start 4, index 1 becomes 5.
         /// </summary>
         public void SetLightmapProps(GameObject go)
         {
@@ -150,7 +151,8 @@ namespace resource
 
             go.GetComponentsInChildren<MeshRenderer>(true, _mr_list);
             foreach (var mr in _mr_list) {
-                mr.lightmapIndex += _data_start;
+                if (mr.lightmapIndex >= 0 && mr.lightmapIndex < MAX_DATA)
+                    mr.lightmapIndex += _data_start;
             }
             _mr_list.Clear();
         }

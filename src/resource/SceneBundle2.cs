@@ -442,8 +442,9 @@ namespace resource
                 LogLoad("wait bundles");
                 // Polls all bundles each frame; each bundle that has just finished gets state 1
                 // and its objects are created, so objects appear in completion order, not XML
-                // order. Light-map and mini-map bundles match no GoInst and are only counted. The
-                // loop ends after a pass that finds every bundle done.
+                // order. Light-map and mini-map bundles match no GoInst and, as GetTotal leaves
+                // them out, are not counted. The loop ends after a pass that finds every bundle
+                // done.
                 while (true)
                 {
                     bool has_not_done = false;
@@ -461,7 +462,8 @@ namespace resource
 
                         bundle.state = 1;
 
-                        ++_num_bundle_loaded;
+                        if (bundle is PrefabBundle)
+                            ++_num_bundle_loaded;
 
                         bool is_first = true;
                         foreach (GoInst inst in _go_inst)
@@ -829,8 +831,8 @@ namespace resource
         }
 
         /// <summary>
-        /// Same weighting as GetTotal: 4 bundles marked done and 25 objects created give 4 + 25 / 5
-        /// = 9.
+        /// Same weighting as GetTotal: 4 prefab bundles marked done and 25 objects created give 4 +
+        /// 25 / 5 = 9.
         /// </summary>
         public override float GetLoaded()
         {

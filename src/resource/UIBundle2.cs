@@ -96,7 +96,8 @@ namespace resource
 			// BuildByName can read which config is being built.
 			CurrentBundleConfig = _config;
 			var go = BuildByName("main");
-			go.name = _config;
+			if (go != null)
+				go.name = _config;
 			CurrentBundleConfig = null;
 			return go;
 		}

@@ -6,7 +6,9 @@ using Xunit;
 
 /// <summary>
 /// Objects built from bundles: a sound, a light-map texture, a prefab, a character with its
-/// materials, and shaders by name; the use of the preloaded panels' bundles.
+/// materials, and shaders by name; the use of the preloaded panels' bundles; a bundle entry kept
+/// after its bundle was let go, a UI bundle without a main object, and a URL asked for again after
+/// its item was cleared.
 /// </summary>
 [Collection("PlayerLoop")]
 public class BundleTest
@@ -54,5 +56,42 @@ public class BundleTest
         mygui2.UILogic.ClearPreload();
         Assert.NotEmpty(map.GetOrCreate("UILogic.Preload").GetObjs());
         System.GC.KeepAlive(panel);
+    }
+
+    [Fact]
+    public void BundleEntryWithoutItsBundleLoadsNothingMore()
+    {
+        // As a partial unload leaves the entry: its objects kept, the bundle let go.
+        var entry = new AssetBundleInfo("kept", new AssetBundle());
+        entry.UnloadAB(false, true);
+        Assert.Null(entry.MainObj);
+        Assert.Null(entry.LoadObj("tex_0"));
+        // An asynchronous load that gave no asset.
+        entry.AddObj("info", null);
+        Assert.Null(entry.LoadObj("info"));
+    }
+
+    [Fact]
+    public void UiBundleWithoutMainBuildsNothing()
+    {
+        SharedContent.Open();
+        var ui = BundleManager.GetBundle<UIBundle2>("bg_loading");
+        Assert.True(SharedContent.Until(() => ui.IsDone));
+        Assert.Null(ui.Build());
+        Assert.Null(UIBundle2.CurrentBundleConfig);
+    }
+
+    [Fact]
+    public void UrlAskedForAgainAfterItsItemWasClearedIsLoadedAnew()
+    {
+        SharedContent.Open();
+        var url = "http://127.0.0.1:1/none.png";
+        var first = DownloadManager.GetDownload(url);
+        Assert.True(SharedContent.Until(() => first.IsDone));
+        // What DownloadManager.CancelAll does to each cached item.
+        first.ClearAll();
+        var again = DownloadManager.GetDownload(url);
+        Assert.NotSame(first, again);
+        Assert.False(again.HasDestroy);
     }
 }

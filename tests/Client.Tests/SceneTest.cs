@@ -80,6 +80,15 @@ public class SceneTest
         Assert.False(new LightmapEntry("big", 300).Create(false));
         b.SetVisible(true);
         Assert.Equal(b.DataStart + 3, LightmapSettings.lightmaps.Length);
+        // Renderers without a light map keep their index; the others move into b's range.
+        var go = new GameObject("lm");
+        go.AddComponent<MeshRenderer>().lightmapIndex = 1;
+        var unlit = new GameObject("unlit");
+        unlit.transform.parent = go.transform;
+        unlit.AddComponent<MeshRenderer>().lightmapIndex = -1;
+        b.SetLightmapProps(go);
+        Assert.Equal(b.DataStart + 1, go.GetComponent<MeshRenderer>().lightmapIndex);
+        Assert.Equal(-1, unlit.GetComponent<MeshRenderer>().lightmapIndex);
         b.SetVisible(false);
         b.Destroy();
         c.Destroy();
