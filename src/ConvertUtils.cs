@@ -11,6 +11,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 
 public class ConvertUtils
@@ -30,8 +31,9 @@ public class ConvertUtils
     /// <summary>
     /// Converts one CSV cell to the requested type. An empty cell becomes "" for strings, the
     /// default (0, false) for primitives, an empty ArrayList or Hashtable, or a zero-length array.
-    /// Primitive text goes through Convert.ChangeType, which throws FormatException on unparsable
-    /// text, and any type not handled here throws NotSupportedException.
+    /// Primitive text goes through Convert.ChangeType in the invariant culture, so "1.5" is read the
+    /// same on every device; it throws FormatException on unparsable text, and any type not handled
+    /// here throws NotSupportedException.
     /// </summary>
     public static object ChangeType4Csv(string value, Type type)
     {
@@ -53,7 +55,7 @@ public class ConvertUtils
         if (type.IsPrimitive) {
             if (value == null)
                 return CreateInstance(type);
-            return Convert.ChangeType(value, type);
+            return Convert.ChangeType(value, type, CultureInfo.InvariantCulture);
         }
 
         if (type == typeof(ArrayList))
@@ -96,7 +98,7 @@ public class ConvertUtils
             {
                 // Each comma-separated piece is converted to the element type, e.g. "1,2,3" for
                 // int[] gives {1, 2, 3}; an empty piece as in "1,,3" makes the conversion throw.
-                arr.SetValue(Convert.ChangeType(ss[i], et), i);
+                arr.SetValue(Convert.ChangeType(ss[i], et, CultureInfo.InvariantCulture), i);
             }
             return arr;
         }
@@ -324,9 +326,10 @@ public class ConvertUtils
     public static T2 CopyProbufFields<T1, T2>(T1 from, T2 to)
     {
         // Members are looked up on the static types T1 and T2, so members that exist only on a
-        // derived runtime type are not seen.
-        Type t1 = typeof(T1);
-        Type t2 = typeof(T2);
+        // derived runtime type are not seen. A type argument of object, as in the nested copies the
+        // SetProtoValue variants make, stands for the runtime type of the object.
+        Type t1 = typeof(T1) == typeof(object) && from != null ? from.GetType() : typeof(T1);
+        Type t2 = typeof(T2) == typeof(object) && to != null ? to.GetType() : typeof(T2);
 
         // Each public source field goes to a same-name target property first, or else to a
         // same-name field. Null source values are skipped, so the target keeps what it had.
@@ -753,7 +756,7 @@ public class ConvertUtils
             FieldInfo fi = fields[i];
             object obj = fi.GetValue(from);
             if (obj != null) {
-                if(Convert.ToDouble(obj) != 0 || add_names.Contains(fi.Name))
+                if(add_names.Contains(fi.Name) || Convert.ToDouble(obj) != 0)
                     hashtable[fi.Name] = obj;
             }
         }

@@ -9,6 +9,7 @@
  */
 using System;
 using System.Collections;
+using System.Globalization;
 using System.Text;
 
 public class LuaParse2
@@ -256,9 +257,9 @@ public class LuaParse2
     }
 
     /// <summary>
-    /// Digits and minus signs are accepted anywhere in the run, and a dot or an e switches the
-    /// result to double. For example, -12 gives the int -12, 3.5 gives the double 3.5, and 102e4
-    /// gives the double 1020000.
+    /// Digits and plus and minus signs are accepted anywhere in the run, and a dot or an e switches
+    /// the result to double, read in the invariant culture. For example, -12 gives the int -12, +5
+    /// the int 5, 3.5 gives the double 3.5, and 102e4 gives the double 1020000.
     /// </summary>
     object GetNumber()
     {
@@ -269,7 +270,7 @@ public class LuaParse2
         {
             var ch = _buff[idx];
             if (ch >= '0' && ch <= '9'
-                || ch == '-')
+                || ch == '-' || ch == '+')
             {
                 ++idx;
                 continue;
@@ -285,7 +286,7 @@ public class LuaParse2
         }
         var str = new string(_buff, start, idx - start);
         _idx = idx;
-        if (is_number) return double.Parse(str);
+        if (is_number) return double.Parse(str, CultureInfo.InvariantCulture);
         return int.Parse(str);
     }
 

@@ -228,7 +228,8 @@ public static class SoundManager
 
     /// <summary>
     /// Id 0 queues a null bundle, which fades out the music and ends the playing coroutine; a
-    /// failed load also arrives as null and does the same.
+    /// failed load also arrives as null and does the same. A load that ends after a newer request
+    /// is dropped, so the newest request wins.
     /// </summary>
     public static void PlayBackground(int sound_id, bool bLoop)
     {
@@ -241,7 +242,7 @@ public static class SoundManager
             return;
         }
 
-        LoadAudioBundle(sound_id, false, PlayBackground);
+        LoadAudioBundle(sound_id, false, bundle => { if (_bg_last_id == sound_id) PlayBackground(bundle); });
     }
 
     private static void PlayBackground(AudioBundle bundle)
@@ -390,7 +391,7 @@ public static class SoundManager
         Vector3 pos = t.position + offset;
         SoundInfo info = _PlayShound(player_id, SoundType.Scene, pos, sound_id, loop, false);
         // Only looping sounds follow the transform; one-shots stay at the position computed here.
-        if (loop)
+        if (loop && info != null)
             info.SetFollow(t, offset);
         return info;
     }

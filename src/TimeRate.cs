@@ -51,9 +51,10 @@ public class TimeRate
             delta = _duration;
 
         // The ease arguments are elapsed time, start 0, change 1 and duration. With duration 2 and
-        // 1 second elapsed, a linear ease gives 0.5. A NaN result becomes 0.
+        // 1 second elapsed, a linear ease gives 0.5. A NaN result, as a duration of 0 gives, becomes
+        // 1 once the duration has passed and 0 before.
         float res = _ease_fn( delta, 0, 1, _duration );
-        res = float.IsNaN( res ) ? 0.0f : Mathf.Clamp01( res );
+        res = float.IsNaN( res ) ? ( delta >= _duration ? 1.0f : 0.0f ) : Mathf.Clamp01( res );
 
         return res;
     }

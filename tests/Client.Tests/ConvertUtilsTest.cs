@@ -2,6 +2,7 @@ namespace ClientTests;
 
 using System;
 using System.Collections;
+using System.Globalization;
 using Xunit;
 
 public class ConvertUtilsTest
@@ -12,6 +13,11 @@ public class ConvertUtilsTest
         public int[] b;
         public string c;
     }
+
+    public class Inner { public int x; }
+    public class InnerLong { public long x; }
+    public class Outer { public Inner inner = new Inner(); }
+    public class OuterLong { public InnerLong inner = new InnerLong(); }
 
     [Fact]
     public void LuaTextAndCsvConvertToTypedValues()
@@ -25,6 +31,33 @@ public class ConvertUtilsTest
 
         Assert.Equal(new[] { 1, 2, 3 }, ConvertUtils.ChangeType4Csv("{1,2,3}", typeof(int[])));
         Assert.Equal(0, ConvertUtils.ToInt("1.5"));
+    }
+
+    [Fact]
+    public void NumbersReadTheSameInACommaDecimalCulture()
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(new ArrayList { 1.5, 2 }, LuaParse2.ParseString("{1.5, 2}"));
+            Assert.Equal(2.5f, ConvertUtils.ChangeType4Csv("2.5", typeof(float)));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
+    }
+
+    [Fact]
+    public void NestedMembersAreCopiedAndNamedFieldsKept()
+    {
+        var to = ConvertUtils.CopyProbufFields(new Outer { inner = new Inner { x = 5 } }, new OuterLong());
+        Assert.Equal(5L, to.inner.x);
+
+        var ht = ConvertUtils.Object2Hashtable(new Item { a = 1, c = "x" }, new Hashtable { { "c", true } });
+        Assert.Equal(1, ht["a"]);
+        Assert.Equal("x", ht["c"]);
     }
 
     [Fact]

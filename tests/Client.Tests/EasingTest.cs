@@ -42,5 +42,14 @@ public class EasingTest
         Task.UpdateAll();
         Assert.True(task.IsDone);
         Assert.Equal(new[] { 0.25f, 0.5f, 1f }, rates.ConvertAll(r => (float)Math.Round(r, 3)).ToArray());
+
+        rates.Clear();
+        rate = new TimeRate(false, 0);
+        rate.UpdateEvent += rates.Add;
+        task = Task.Run(rate.Run(true));
+        PlayerLoop.Step(0.25f);
+        Task.UpdateAll();
+        Assert.True(task.IsDone);
+        Assert.Equal(new[] { 1f }, rates.ToArray());
     }
 }

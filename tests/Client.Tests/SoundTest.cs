@@ -1,6 +1,7 @@
 namespace ClientTests;
 
 using System.Linq;
+using resource;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -61,11 +62,27 @@ public class SoundTest
     }
 
     [Fact]
+    public void StopWinsOverABackgroundStillLoading()
+    {
+        SharedContent.Open();
+        SoundManager.Init();
+        SoundManager.PlayBackground(0, true);
+        var music = Root().Find("music").GetComponent<AudioSource>();
+        SoundManager.PlayBackground(90008, true);
+        SoundManager.PlayBackground(0, true);
+        var bundle = BundleManager.GetBundle<AudioBundle>(AudioBundle.GetResName(90008));
+        Assert.True(SharedContent.Until(() => bundle.IsDone));
+        for (int i = 0; i < 60; i++) SharedContent.Frame(1f / 30);
+        Assert.False(music.isPlaying);
+    }
+
+    [Fact]
     public void FarSceneSoundsAreDroppedAndVoicesCapped()
     {
         SharedContent.Open();
         SoundManager.Init();
         Assert.Null(SoundManager.PlaySound(1, new Vector3(0, 0, 10.5f), 50017, false));
+        Assert.Null(SoundManager.PlaySound(1, new GameObject("far").transform, new Vector3(0, 0, 10.5f), 50017, true));
         Assert.NotNull(SoundManager.PlaySound(1, new Vector3(0, 6, 8), 50017, false));
         for (int i = 0; i < 4; i++) SoundManager.PlayUISound(50017);
         Assert.Equal(3, Voices("sound 50017"));
