@@ -121,8 +121,8 @@ public static class MySystemInfo
         sb.AppendFormat("{0}  need_load_font:{1}{2}", prefix, BaseApp.need_load_font, line_end);
         sb.AppendFormat("{0}  first_run_time:{1}{2}", prefix, BaseApp.GetFirstRunTime(), line_end);
         sb.AppendFormat("{0}  now_time:{1}{2}", prefix, TimeUtils.ToDateTimeStr(DateTime.Now), line_end);
-        sb.AppendFormat("{0}  operatingSystem:{1}", prefix, SystemInfo.operatingSystem);
-        sb.AppendFormat("{0}  deviceModel:{1}", prefix, SystemInfo.deviceModel);
+        sb.AppendFormat("{0}  operatingSystem:{1}{2}", prefix, SystemInfo.operatingSystem, line_end);
+        sb.AppendFormat("{0}  deviceModel:{1}{2}", prefix, SystemInfo.deviceModel, line_end);
     }
 
     public static void DumpAllInfo()

@@ -43,8 +43,8 @@ public class ReportControl : Control
     /// </summary>
     HashSet<string> _error_sended_flags = new HashSet<string>();
     /// <summary>
-    /// Errors waiting for the next Update; this list is also the lock object, and SendErrors swaps
-    /// it out instead of copying it.
+    /// Errors waiting for the next Update; SendErrors swaps it out instead of copying it, so the
+    /// lock is taken on _error_sended_flags, which is never replaced.
     /// </summary>
     List<string> _error_sending_list = new List<string>();
 
@@ -168,7 +168,7 @@ public class ReportControl : Control
         // For example, two 300-character errors that differ only after character 256 share a key,
         // so the second is dropped. The method returns true only when it queues a new error.
         string key = content.Length >= ERROR_KEY_LEN ? content.Substring(0, ERROR_KEY_LEN) : content;
-        lock (_error_sending_list)
+        lock (_error_sended_flags)
         {
             if (!_error_sended_flags.Add(key))
                 return false;
@@ -184,7 +184,7 @@ public class ReportControl : Control
             return;
 
         List<string> sending_list = null;
-        lock (_error_sending_list)
+        lock (_error_sended_flags)
         {
             if (_error_sending_list.Count > 0)
             {

@@ -182,7 +182,7 @@ public class SDKControl : Control, ISdkCallBack
         }
 		else if(btn_index == UnityAds_index)
 		{
-			Log.LogInfo("get content", context);
+			Log.LogInfo("get content:{0}", context);
 			// Context is "itemID,flag". For example, "gem01,1" raises OnUnityAdsFinish with
 			// "gem01", while "gem01,0" raises nothing.
 			string[] list = context.Split(',');

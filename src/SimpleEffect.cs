@@ -268,7 +268,10 @@ public class SimpleEffect
         if (_has_clear_effect)
             yield break;
         if (_eft_go == null)
+        {
             Log.LogError("_eft_go 被意外删除了!");
+            yield break;
+        }
 
         // 尝试获取 测试设置 信息
         SimpleEffectConfig cfg = _eft_go.GetComponent<SimpleEffectConfig>();

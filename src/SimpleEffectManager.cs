@@ -78,7 +78,7 @@ public class SimpleEffectManager : UnityEngine.MonoBehaviour
         {
             same._ClearEffect();
         }
-        if (_eff_list.Count > MaxCount)
+        if (_eff_list.Count >= MaxCount)
         {
             late._ClearEffect();
         }

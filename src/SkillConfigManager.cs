@@ -32,7 +32,7 @@ public static class SkillConfigManager
     static public SkillConfig GetSkillConfig(string name)
     {
         // An unknown name returns null, and the error is logged only when the name is not empty.
-        if (m_map.ContainsKey(name))
+        if (name != null && m_map.ContainsKey(name))
         {
             return m_map[name].obj;
         }
@@ -118,6 +118,8 @@ public static class SkillConfigManager
         {
             SkillConfig config = kv.Value.obj;
             SkillPhrase sp = config.skill_phrase;
+            if (sp.partical_list == null)
+                continue;
             foreach (SkillFrameInfo info in sp.partical_list)
             {
                 if (string.IsNullOrEmpty(info.attackerEffect) == false)

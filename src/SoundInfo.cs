@@ -89,7 +89,7 @@ public class SoundInfo
                 {
                     float len = _audio.clip.length;
                     float now = Time.time;
-                    float time = now + len / 2;
+                    float time = _time_start + len / 2;
                     if (now < time)
                     {
                         _audio.loop = false;

@@ -378,7 +378,7 @@ public static class TimeUtils
 
     /// <summary>
     /// Picks a Lang label key by comparing datetime with the current server time. It checks, in
-    /// order: later within two days with a day-of-month gap of 1 or 2, earlier within two days with
+    /// order: later within two days with a calendar-day gap of 1 or 2, earlier within two days with
     /// a gap of 1, then an exact match. Otherwise it compares year, month and day against the
     /// device clock DateTime.Now and passes the day, month or year as arguments. HH:mm is always
     /// appended after two spaces.
@@ -387,15 +387,15 @@ public static class TimeUtils
     {
         DateTime now = GetServerTimeAsDateTime();
         string str = "";
-        if( datetime> now && (datetime-now).TotalDays<2 && (datetime.Day-now.Day) == 1 )
+        if( datetime> now && (datetime-now).TotalDays<2 && (datetime.Date-now.Date).Days == 1 )
         {
             str = Lang.GetString( "datetime_006" );
         }
-        else if (datetime > now && (datetime - now).TotalDays < 3 && (datetime.Day - now.Day) == 2 )
+        else if (datetime > now && (datetime - now).TotalDays < 3 && (datetime.Date - now.Date).Days == 2 )
         {
             str = Lang.GetString( "datetime_007" );
         }
-        else if( datetime < now && ( now - datetime ).TotalDays < 2 && ( now.Day - datetime.Day ) == 1 )
+        else if( datetime < now && ( now - datetime ).TotalDays < 2 && ( now.Date - datetime.Date ).Days == 1 )
         {
             str = Lang.GetString( "datetime_002" );
         }

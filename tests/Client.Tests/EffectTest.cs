@@ -51,7 +51,7 @@ public class EffectTest
         var e2 = mgr.AddEffect("34071480", Vector3.zero, 0, 10);
         var e3 = mgr.AddEffect("34071480", Vector3.zero, 0, 10);
         mgr.MaxSame = 10;
-        mgr.MaxCount = 2;
+        mgr.MaxCount = 3;
         var e4 = mgr.AddEffect("34071480", Vector3.zero, 0, 5);
         var e5 = mgr.AddEffect("34071480", Vector3.zero, 0, 20);
         Assert.True(SharedContent.Until(() => e1.IsStopped && e4.IsStopped));
