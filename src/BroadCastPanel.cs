@@ -3,8 +3,8 @@
  * by its own queue. AddBroadCast enqueues the text and starts a single "ShowBroadCast" task if
  * none is running. That task picks the event queue first and runs the matching effect coroutine.
  * Each effect fades its strip in, then slides every queued message in from the right, holds it and
- * slides it out to the left. It then fades the strip out and hands over to the other effect if
- * that queue has entries, so the two strips never play at the same time.
+ * slides it out to the left. It then fades the strip out and, if either queue has entries, picks
+ * again as at the start, so the two strips never play at the same time.
  */
 using System;
 using System.Collections;
@@ -164,11 +164,11 @@ public class BroadCastPanel : MyPanel2
         }
         yield return Task.Call(TweenUtils.ChangeAlpha(nomalPicRender, 1, 0, 0.5f, true));
         m_normalText.text = "";
-        // Hands over to the event strip; leftover ordinary messages are resumed later by
-        // ActiveEffect.
-        if (m_ActiveList.Count>0)
+        // Hands over to the event strip, or plays again for ordinary messages added during the
+        // fade-out; leftover ordinary messages are resumed later by ActiveEffect.
+        if (m_ActiveList.Count>0 || m_normalList.Count>0)
         {
-            yield return Task.Call(ActiveEffect());    
+            yield return Task.Call(showBroadcast());    
         }
         
     }
@@ -206,9 +206,10 @@ public class BroadCastPanel : MyPanel2
         }
         yield return Task.Call(ChangeAlpha(1, 0, 0.5f, true));
         m_ActiveText.text = "";
-        if(m_normalList.Count>0)
+        // Event notices added during the fade-out still come first.
+        if(m_ActiveList.Count>0 || m_normalList.Count>0)
         {
-            yield return Task.Call(normalEffect());    
+            yield return Task.Call(showBroadcast());    
         }
         
     }

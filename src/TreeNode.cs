@@ -29,12 +29,14 @@ public class TreeNode
     /// <summary>
     /// Detaches the node from any current parent first, which fires that parent's removal
     /// callbacks. It then notifies the child before the new parent and recomputes visibility.
-    /// Adding a node that is already a child moves it to the end of the list.
+    /// Adding a node that is already a child moves it to the end of the list. Adding this node or
+    /// one of its ancestors throws, as that would close a loop.
     /// </summary>
     public void AddChild( TreeNode node )
     {
-        if( node == this )
-            throw new Exception( "node == this" );
+        for( TreeNode p = this; p != null; p = p._parent )
+            if( p == node )
+                throw new Exception( "node == this or an ancestor of this" );
 
         if( _children == null )
             _children = new List<TreeNode>();

@@ -329,9 +329,12 @@ public static class mygui_ext
         if (owner != null)
         {
 			owner.text = value;
-            // The colour below is applied only after a text owner has been found.
+            // The colour below is applied only after a text owner has been found, and only to an
+            // owner that is a Graphic (a Text or an ArtText).
             go.SetActive( !string.IsNullOrEmpty(value));
-            ((owner as Text) as Graphic).color = color;
+            Graphic graphic = owner as Graphic;
+            if (graphic)
+                graphic.color = color;
         }
     }
 
@@ -342,9 +345,10 @@ public static class mygui_ext
 		{
 			owner.text = value;
             go.SetActive( !string.IsNullOrEmpty(value));
-			// TextStyleId.None keeps the current colour.
-			if (style_id != TextStyleId.None)
-				((owner as Text) as Graphic).color = TextStyleUtils.GetColor(style_id);
+			// TextStyleId.None keeps the current colour, and so does an owner that is no Graphic.
+			Graphic graphic = owner as Graphic;
+			if (style_id != TextStyleId.None && graphic)
+				graphic.color = TextStyleUtils.GetColor(style_id);
 		}
 	}
 

@@ -601,10 +601,10 @@ namespace mygui2
 
 			_children.Add(logic);
 
-			if (_res_id != null)
+			if (logic._res_id != null)
 			{
 				// 如果是独立的UILogicPanel，默认看不见
-				_init_visible = false;
+				logic._init_visible = false;
 			}
 
 			// 已经绑定，所以需要重新绑定

@@ -251,7 +251,7 @@ namespace mygui2
             // "__clear" is the one id that maps to null.
             if (id== "__clear") return null;
             string ret;
-            if (!_langs.TryGetValue(id, out ret))
+            if (_langs == null || !_langs.TryGetValue(id, out ret))
             {
                 // An unknown id shows up in the UI as "{id}", so missing keys are visible on
                 // screen as well as in the log.

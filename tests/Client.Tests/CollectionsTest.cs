@@ -49,6 +49,9 @@ public class CollectionsTest
         root.TreeNode.DefaultVisible = true;
         root.TreeNode.LocalVisible = true;
         Assert.True(child.TreeNode.Visible);
+        // An ancestor cannot become a child: that would close a loop.
+        Assert.Throws<System.Exception>(() => child.TreeNode.AddChild(root));
+        Assert.Same(root.TreeNode, child.TreeNode.Root);
         root.TreeNode.LocalVisible = false;
         child.TreeNode.RemoveParent();
         Assert.Equal(new[] { "child added", "root show", "child show", "child hide", "root hide", "child removed" }, log);

@@ -18,6 +18,12 @@ public class LangTest
         Assert.Equal('{', Lang.FirstChar("lt_none"));
         Assert.Equal("{lt_bad}", Lang.GetString("lt_bad", 1));
         Assert.Contains(MyExpception.ErrorList, s => s.Contains("lost id:lt_bad"));
+
+        // A widget's id shows braced too before the UI strings are loaded (in a fresh load,
+        // where none are).
+        var pool = new AssemblyLoadContext(null, true).LoadFromAssemblyPath(typeof(mygui2.UIResPool).Assembly.Location).GetType("mygui2.UIResPool");
+        var loader = pool.GetProperty("instance").GetValue(null);
+        Assert.Equal("{lt_none}", pool.GetMethod("LangFromId").Invoke(loader, new object[] { null, "lt_none" }));
     }
 
     [Fact]

@@ -162,3 +162,48 @@ public class StartJobsTest
         }
     }
 }
+
+/// <summary>
+/// The broadcast strips of the start-up notices, played in-process: a notice added while its strip
+/// fades out is played after the fade.
+/// </summary>
+[Collection("PlayerLoop")]
+public class StartBroadcastTest
+{
+    /// <summary>Runs frames of 0.1 s until done is true; false after about ten seconds.</summary>
+    static bool Until(System.Func<bool> done)
+    {
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        while (!done())
+        {
+            if (watch.Elapsed.TotalSeconds > 10) return false;
+            SharedContent.Frame(0.1f);
+        }
+        return true;
+    }
+
+    [Fact]
+    public void NoticeAddedWhileItsStripFadesOutIsPlayed()
+    {
+        SharedContent.Open();
+        SharedContent.Frame(0);
+        var panel = new BroadCastPanel();
+        panel.Show();
+        Assert.True(Until(() => panel.Visible));
+        foreach (var strip in new[] { "nomralback", "activeback" })
+        {
+            int type = strip == "nomralback" ? BroadCastPanel.NOMAR_NOTICE : BroadCastPanel.ACTIVE_NOTICE;
+            var info = panel.gameObject.FindChild<UnityEngine.UI.Text>(strip + "/info");
+            var rt = info.rectTransform;
+            panel.AddBroadCast("first", type);
+            Assert.True(Until(() => info.text == "first"));
+            // The strip fades out once the text has left at the left edge.
+            Assert.True(Until(() => rt.anchoredPosition.x <= -400 - rt.rect.width / 2 + 0.01f));
+            panel.AddBroadCast("second", type);
+            Assert.True(Until(() => info.text == ""));
+            Assert.True(Until(() => info.text == "second"), strip);
+            Assert.True(Until(() => info.text == ""));
+        }
+        panel.Hide();
+    }
+}
