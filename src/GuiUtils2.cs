@@ -54,7 +54,7 @@ public static class GuiUtils2 {
 
             var rt = t as RectTransform;
             if (rt != null) {
-                sb.AppendFormat("  apos:{0}\\n", rt.anchoredPosition3D);
+                sb.AppendFormat("  apos:{0}\n", rt.anchoredPosition3D);
                 sb.AppendFormat("  anchor:{0} {1}\n", rt.anchorMin, rt.anchorMax);
                 sb.AppendFormat("  offset:{0} {1}\n", rt.offsetMin, rt.offsetMax);
                 sb.AppendFormat("  pivot:{0}\n", rt.pivot);

@@ -46,6 +46,9 @@ public static class TouchKeyboardManager
 
         if( !_kb.active )
         {
+            // The last edit made before the keyboard closed is still reported.
+            if( _text != _kb.text )
+                _callback( _kb.text );
             Clear();
             return;
         }

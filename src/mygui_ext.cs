@@ -62,9 +62,10 @@ public static class mygui_ext
 
     public static void SetInteractable(this GameObject go, string id, bool interactable)
     {
-        // Unlike SetActiveAndInteractable, the result is used without a null check.
+        // Like SetActiveAndInteractable, a missing child or Selectable is skipped.
         var obj = go.FindChild<Selectable>(id);
-        obj.interactable = interactable;
+        if (obj)
+            obj.interactable = interactable;
     }
 
 	public static void SetActiveAndInteractable(this GameObject go, string id, bool active, bool interactable)
@@ -489,12 +490,20 @@ public static class mygui_ext
 
 	public static void SetSprite(this GameObject go, string img_id, string sprite_id)
 	{
-		go.FindChild<Image>(img_id).SetSprite( sprite_id);
+		Image v = go.FindChild<Image>(img_id);
+		if (v)
+			v.SetSprite( sprite_id);
+        else
+            Log.LogError("SetSprite, cant find Image");
 	}
 
     public static void SetSprite(this UIBehaviour bhv, string img_id, string sprite_id)
     {
-        bhv.FindChild<Image>(img_id).SetSprite(sprite_id);
+        Image v = bhv.FindChild<Image>(img_id);
+        if (v)
+            v.SetSprite(sprite_id);
+        else
+            Log.LogError("SetSprite, cant find Image");
     }
 
     public static void SetSpriteAndActive(this GameObject go, string sprite_id)

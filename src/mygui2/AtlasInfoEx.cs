@@ -107,6 +107,7 @@ namespace mygui2 {
 			if (sprite_info != null) {
 				if (sprite_info.tex_idx >= texs.Length) {
 					Log.LogError("CreateSprite, name:{0}, tex_idx:{1}, tex_count:{2}, info:{3}", name, sprite_info.tex_idx, texs.Length, info.Dump());
+					return null;
 				}
 
 				var tex = texs[sprite_info.tex_idx];

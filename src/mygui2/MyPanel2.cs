@@ -541,8 +541,11 @@ namespace mygui2
                 flag = (OnHideEvent != null);
                 if (flag)
                 {
-                    OnHideEvent();
+                    // Cleared before the call, so a handler that shows the panel again may
+                    // subscribe for that showing.
+                    Action on_hide = OnHideEvent;
                     OnHideEvent = null;
+                    on_hide();
                 }
             }
         }

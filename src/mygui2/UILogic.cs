@@ -1105,7 +1105,11 @@ namespace mygui2
 			{
 				// 只处理可见面的事件
 				if (!Visible)
+				{
+					_cur_sender = null;
+					_cur_event_data = null;
 					return;
+				}
 
 				// 按类型分发
 				switch (type)
