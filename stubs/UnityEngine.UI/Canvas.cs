@@ -9,18 +9,18 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public partial class Canvas : Behaviour
+    public class Canvas : Behaviour
     {
         public int sortingOrder { get; set; }
     }
 
-    public partial class CanvasGroup : Component
+    public class CanvasGroup : Component
     {
         float m_Alpha = 1f;
         public float alpha { get { return m_Alpha; } set { m_Alpha = Mathf.Clamp01(value); } }
     }
 
-    public partial class CanvasRenderer : Component
+    public class CanvasRenderer : Component
     {
         float m_Alpha = 1f;
         public void SetAlpha(float alpha) { m_Alpha = alpha; }

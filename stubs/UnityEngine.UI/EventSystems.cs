@@ -11,7 +11,7 @@ using UnityEngine.UI;
 
 namespace UnityEngine.EventSystems
 {
-    public partial class UIBehaviour : MonoBehaviour
+    public class UIBehaviour : MonoBehaviour
     {
         protected virtual void Awake() { }
         protected virtual void OnEnable() { }
@@ -116,7 +116,7 @@ namespace UnityEngine.EventSystems
         }
     }
 
-    public partial class EventSystem : UIBehaviour
+    public class EventSystem : UIBehaviour
     {
         public static EventSystem current { get; set; }
 

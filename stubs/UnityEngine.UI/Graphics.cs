@@ -16,7 +16,7 @@ using UnityEngine.EventSystems;
 namespace UnityEngine.UI
 {
     [RequireComponent(typeof(CanvasRenderer))]
-    public partial class Graphic : UIBehaviour
+    public class Graphic : UIBehaviour
     {
         protected Color m_Color = Color.white;
         public bool raycastTarget = true;
@@ -75,11 +75,11 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class MaskableGraphic : Graphic
+    public class MaskableGraphic : Graphic
     {
     }
 
-    public partial class Text : MaskableGraphic, ITextOwner, IResourceOwner
+    public class Text : MaskableGraphic, ITextOwner, IResourceOwner
     {
         static readonly HashSet<Text> s_texts = new HashSet<Text>();
         static readonly HashSet<Font> s_fonts = new HashSet<Font>();
@@ -145,7 +145,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class Image : MaskableGraphic, IResourceOwner
+    public class Image : MaskableGraphic, IResourceOwner
     {
         Sprite m_Sprite;
         Sprite m_OverrideSprite;
@@ -177,7 +177,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class RawImage : MaskableGraphic, IResourceOwner
+    public class RawImage : MaskableGraphic, IResourceOwner
     {
         /// <summary>
         /// Loads a texture id into a RawImage; set by the UI manager.
@@ -219,7 +219,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class Mask : UIBehaviour
+    public class Mask : UIBehaviour
     {
         public RectTransform rectTransform { get { return transform as RectTransform; } }
 
@@ -235,7 +235,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public abstract partial class BaseVertexEffect : UIBehaviour
+    public abstract class BaseVertexEffect : UIBehaviour
     {
         public Graphic graphic { get { return GetComponent<Graphic>(); } }
 
@@ -258,7 +258,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class Outline : BaseVertexEffect
+    public class Outline : BaseVertexEffect
     {
         public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
         public Vector2 effectDistance = new Vector2(1f, -1f);
@@ -284,7 +284,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class AspectRatioFitter : UIBehaviour
+    public class AspectRatioFitter : UIBehaviour
     {
         public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
 
@@ -304,7 +304,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class GraphicRaycaster : UIBehaviour
+    public class GraphicRaycaster : UIBehaviour
     {
         internal static readonly List<GraphicRaycaster> s_active = new List<GraphicRaycaster>();
 
@@ -329,7 +329,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public static partial class CanvasUpdateRegistry
+    public static class CanvasUpdateRegistry
     {
         /// <summary>
         /// Logs every graphic rebuild.

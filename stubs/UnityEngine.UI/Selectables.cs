@@ -15,7 +15,7 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
-    public partial class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
+    public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler
     {
         public enum Transition { None, ColorTint, SpriteSwap, Animation }
 
@@ -40,7 +40,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class Button : Selectable, IPointerClickHandler
+    public class Button : Selectable, IPointerClickHandler
     {
         public virtual void OnPointerClick(PointerEventData eventData)
         {
@@ -49,7 +49,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class Toggle : Selectable, IPointerClickHandler
+    public class Toggle : Selectable, IPointerClickHandler
     {
         public class ToggleEvent : UnityEvent<bool> { }
 
@@ -87,7 +87,7 @@ namespace UnityEngine.UI
         protected override void OnDisable() { s_active.Remove(this); }
     }
 
-    public partial class ToggleGroup : UIBehaviour
+    public class ToggleGroup : UIBehaviour
     {
         /// <summary>
         /// Last selected toggle name by group path; cleared all at once by the UI helpers.
@@ -147,7 +147,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class InputField : Selectable, ITextOwner
+    public class InputField : Selectable, ITextOwner
     {
         public class OnChangeEvent : UnityEvent<string> { }
         public class SubmitEvent : UnityEvent<string> { }
@@ -183,7 +183,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public partial class ScrollRect : UIBehaviour
+    public class ScrollRect : UIBehaviour
     {
         public RectTransform content { get; set; }
     }

@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class AndroidJavaClass : AndroidJavaObject
+    public class AndroidJavaClass : AndroidJavaObject
     {
         public AndroidJavaClass(string className) : base(className) { }
     }

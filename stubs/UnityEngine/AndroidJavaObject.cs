@@ -7,7 +7,7 @@ using System;
 
 namespace UnityEngine
 {
-    public partial class AndroidJavaObject : IDisposable
+    public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { }
 

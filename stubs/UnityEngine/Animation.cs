@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public partial class Animation : Behaviour
+    public class Animation : Behaviour
     {
         AnimationClip m_Clip;
         Dictionary<string, AnimationState> m_States = new Dictionary<string, AnimationState>();

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public partial class AnimationClip : Object
+    public class AnimationClip : Object
     {
         public AnimationClip() { }
 

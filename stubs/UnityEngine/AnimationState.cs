@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class AnimationState
+    public class AnimationState
     {
         float m_Time;
         float m_At;

@@ -8,7 +8,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public static partial class Application
+    public static class Application
     {
         private static string s_DataPath = Path.Combine(Directory.GetCurrentDirectory(), "Assets");
         private static string s_StreamingAssetsPath = Path.Combine(Directory.GetCurrentDirectory(), "Assets", "StreamingAssets");

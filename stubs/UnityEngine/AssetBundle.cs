@@ -11,7 +11,7 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-    public partial class AssetBundle
+    public class AssetBundle : Object
     {
         private readonly List<Object> m_Assets = new List<Object>();
 

@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public partial class AssetBundleCreateRequest : AsyncOperation
+    public class AssetBundleCreateRequest : AsyncOperation
     {
         public AssetBundle assetBundle { get; internal set; }
     }

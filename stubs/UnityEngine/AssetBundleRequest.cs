@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public partial class AssetBundleRequest : AsyncOperation
+    public class AssetBundleRequest : AsyncOperation
     {
         public Object asset { get; internal set; }
     }

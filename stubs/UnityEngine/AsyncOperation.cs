@@ -4,7 +4,7 @@
  */
 namespace UnityEngine
 {
-    public partial class AsyncOperation
+    public class AsyncOperation
     {
         public bool isDone { get { return true; } }
         public float progress { get { return 1; } }

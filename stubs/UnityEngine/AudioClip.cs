@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public partial class AudioClip : Object
+    public class AudioClip : Object
     {
         internal AudioClip() { }
 

@@ -4,7 +4,7 @@
 
 namespace UnityEngine
 {
-    public partial class AudioListener : Behaviour
+    public class AudioListener : Behaviour
     {
     }
 }

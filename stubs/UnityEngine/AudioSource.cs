@@ -6,7 +6,7 @@
 
 namespace UnityEngine
 {
-    public partial class AudioSource : Behaviour
+    public class AudioSource : Behaviour
     {
         float m_Volume = 1f;
         bool m_Playing;

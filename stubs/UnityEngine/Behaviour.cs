@@ -10,7 +10,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public partial class Behaviour : Component
+    public class Behaviour : Component
     {
         private bool m_Enabled = true;
         private bool m_Awoken;

@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public partial struct Bounds
+    public struct Bounds
     {
         private Vector3 m_Center, m_Extents;
 

@@ -4,7 +4,7 @@
  */
 namespace UnityEngine
 {
-    public static partial class Caching
+    public static class Caching
     {
         public static long spaceOccupied { get { return 0; } }
         public static long maximumAvailableDiskSpace { get; set; } = 4L << 30;

@@ -5,7 +5,7 @@
  */
 namespace UnityEngine
 {
-    public partial class Camera : Behaviour
+    public class Camera : Behaviour
     {
         public int cullingMask { get; set; } = -1;
 

@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial struct CharacterInfo
+    public struct CharacterInfo
     {
         /// <summary>The character.</summary>
         public int index;

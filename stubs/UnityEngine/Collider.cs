@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class Collider : Component
+    public class Collider : Component
     {
         public bool enabled { get; set; } = true;
     }

@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public partial struct Color
+    public struct Color
     {
         public float r, g, b, a;
 

@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public partial struct Color32
+    public struct Color32
     {
         public byte r, g, b, a;
 

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public partial class Component : Object
+    public class Component : Object
     {
         internal GameObject m_GameObject;
 

@@ -6,7 +6,7 @@ using System;
 
 namespace UnityEngine
 {
-    public static partial class Debug
+    public static class Debug
     {
         private static readonly object s_Lock = new object();
 

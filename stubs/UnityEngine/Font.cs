@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class Font : Object
+    public class Font : Object
     {
         /// <summary>Pixels per em of the glyph metrics.</summary>
         const int Em = 16;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public partial class GL
+    public static class GL
     {
         public const int QUADS = 7;
 

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public partial class GUI
+    public static class GUI
     {
         static int s_Frame = -1;
 

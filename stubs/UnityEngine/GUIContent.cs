@@ -4,7 +4,7 @@
 
 namespace UnityEngine
 {
-    public partial class GUIContent
+    public class GUIContent
     {
         public string text { get; set; }
 

@@ -4,7 +4,7 @@
 
 namespace UnityEngine
 {
-    public partial class GUISkin : Object
+    public class GUISkin : Object
     {
         public Font font { get; set; }
 

@@ -4,7 +4,7 @@
 
 namespace UnityEngine
 {
-    public partial class GUIStyle
+    public class GUIStyle
     {
         public GUIStyle() { }
 

@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class GUIUtility
+    public class GUIUtility
     {
         public static string systemCopyBuffer { get; set; } = "";
     }

@@ -11,7 +11,7 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-    public partial class GameObject : Object
+    public class GameObject : Object
     {
         internal readonly List<Component> m_Components = new List<Component>();
         internal bool m_IsAsset;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public static partial class Input
+    public static class Input
     {
         private static readonly List<KeyCode> s_Pending = new List<KeyCode>();
         private static readonly List<KeyCode> s_Down = new List<KeyCode>();

@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class LightmapData
+    public class LightmapData
     {
         public Texture2D lightmapFar { get; set; }
 

@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class LightmapSettings
+    public static class LightmapSettings
     {
         static LightmapData[] s_Lightmaps = new LightmapData[0];
 

@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public partial class Material : Object
+    public class Material : Object
     {
         Dictionary<string, Texture> m_Textures = new Dictionary<string, Texture>();
 

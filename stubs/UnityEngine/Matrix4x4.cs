@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public partial struct Matrix4x4
+    public struct Matrix4x4
     {
         private readonly float[] m; // row-major, 16 values
 

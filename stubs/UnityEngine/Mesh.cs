@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class Mesh : Object
+    public class Mesh : Object
     {
         Color[] m_Colors;
 

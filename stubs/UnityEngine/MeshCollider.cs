@@ -4,7 +4,7 @@
 
 namespace UnityEngine
 {
-    public partial class MeshCollider : Collider
+    public class MeshCollider : Collider
     {
         public bool convex { get; set; }
     }

@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class MeshFilter : Component
+    public class MeshFilter : Component
     {
         Mesh m_Mesh;
         bool m_Owned;

@@ -4,7 +4,7 @@
 
 namespace UnityEngine
 {
-    public partial class MeshRenderer : Renderer
+    public class MeshRenderer : Renderer
     {
     }
 }

@@ -4,7 +4,7 @@
  */
 namespace UnityEngine
 {
-    public partial class MonoBehaviour : Behaviour
+    public class MonoBehaviour : Behaviour
     {
     }
 }

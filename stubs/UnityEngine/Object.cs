@@ -7,7 +7,7 @@ using System;
 
 namespace UnityEngine
 {
-    public partial class Object
+    public class Object
     {
         private string m_Name = "";
         internal bool m_Destroyed;

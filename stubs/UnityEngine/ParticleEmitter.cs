@@ -4,7 +4,7 @@
 
 namespace UnityEngine
 {
-    public partial class ParticleEmitter : Component
+    public class ParticleEmitter : Component
     {
         public bool emit { get; set; } = true;
     }

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public partial class ParticleSystem : Component
+    public class ParticleSystem : Component
     {
         public bool enableEmission { get; set; } = true;
 

@@ -10,7 +10,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public static partial class PlayerPrefs
+    public static class PlayerPrefs
     {
         private static Dictionary<string, object> s_Values;
         private static bool s_Dirty;

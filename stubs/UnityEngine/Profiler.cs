@@ -7,7 +7,7 @@ using System;
 
 namespace UnityEngine
 {
-    public partial class Profiler
+    public static class Profiler
     {
         /// <summary>No profiler is attached to a player here unless the host turns this on.</summary>
         public static bool enabled { get; set; }

@@ -6,7 +6,7 @@
 
 namespace UnityEngine
 {
-    public partial class QualitySettings
+    public static class QualitySettings
     {
         static int s_Level = 1;
 

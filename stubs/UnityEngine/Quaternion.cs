@@ -4,7 +4,7 @@
  */
 namespace UnityEngine
 {
-    public partial struct Quaternion
+    public struct Quaternion
     {
         public float x, y, z, w;
 

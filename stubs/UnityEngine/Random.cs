@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public static partial class Random
+    public static class Random
     {
         private static readonly System.Random s_Random = new System.Random();
 

@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public partial struct Rect
+    public struct Rect
     {
         private float m_X, m_Y, m_Width, m_Height;
 

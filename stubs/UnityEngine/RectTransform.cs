@@ -5,7 +5,7 @@
  */
 namespace UnityEngine
 {
-    public partial class RectTransform : Transform
+    public class RectTransform : Transform
     {
         internal Vector2 m_AnchorMin = new Vector2(0.5f, 0.5f);
         internal Vector2 m_AnchorMax = new Vector2(0.5f, 0.5f);

@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class RenderSettings
+    public static class RenderSettings
     {
         public static bool fog { get; set; }
 

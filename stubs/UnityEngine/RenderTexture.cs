@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class RenderTexture : Texture
+    public class RenderTexture : Texture
     {
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {

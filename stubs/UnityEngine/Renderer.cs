@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class Renderer : Component
+    public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
 

@@ -7,7 +7,7 @@ using System;
 namespace UnityEngine
 {
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
-    public sealed partial class RequireComponent : Attribute
+    public sealed class RequireComponent : Attribute
     {
         internal Type m_Type0, m_Type1, m_Type2;
 

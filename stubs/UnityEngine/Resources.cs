@@ -7,7 +7,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-    public static partial class Resources
+    public static class Resources
     {
         /// <summary>Null when no such file of a fitting type exists.</summary>
         public static Object Load(string path, Type systemTypeInstance)

@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public static partial class Screen
+    public static class Screen
     {
         public static int width { get; } = 1280;
         public static int height { get; } = 720;

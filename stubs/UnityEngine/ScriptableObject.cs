@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public partial class ScriptableObject : Object
+    public class ScriptableObject : Object
     {
     }
 }

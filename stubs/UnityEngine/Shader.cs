@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 
 namespace UnityEngine
 {
-    public partial class Shader : Object
+    public class Shader : Object
     {
         /// <summary>The shaders built into the player: the names the project looks up by Shader.Find.</summary>
         static readonly string[] s_BuiltIn =

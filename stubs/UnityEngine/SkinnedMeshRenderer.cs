@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class SkinnedMeshRenderer : Renderer
+    public class SkinnedMeshRenderer : Renderer
     {
         public Mesh sharedMesh { get; set; }
     }

@@ -6,7 +6,7 @@ using System;
 
 namespace UnityEngine
 {
-    public partial class Sprite : Object
+    public class Sprite : Object
     {
         Sprite() { }
 

@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class StaticBatchingUtility
+    public static class StaticBatchingUtility
     {
         public static void Combine(GameObject[] gos, GameObject staticBatchRoot)
         {

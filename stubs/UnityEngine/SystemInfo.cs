@@ -9,7 +9,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public static partial class SystemInfo
+    public static class SystemInfo
     {
         public static string deviceModel { get { return RuntimeInformation.OSArchitecture + " PC"; } }
         public static string deviceName { get { return Environment.MachineName; } }

@@ -5,7 +5,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public partial class TextAsset : Object
+    public class TextAsset : Object
     {
         private byte[] m_Bytes = new byte[0];
 

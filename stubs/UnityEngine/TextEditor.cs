@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class TextEditor
+    public class TextEditor
     {
         int m_Cursor;
         int m_Select;

@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public partial class Texture : Object
+    public class Texture : Object
     {
         protected int m_Width;
         protected int m_Height;
@@ -11,5 +11,8 @@ namespace UnityEngine
         public virtual int width { get { return m_Width; } set { m_Width = value; } }
 
         public virtual int height { get { return m_Height; } set { m_Height = value; } }
+
+        /// <summary>Shifts the mipmap level sampled; negative values pick sharper levels.</summary>
+        public float mipMapBias { get; set; }
     }
 }

@@ -6,7 +6,7 @@ using System.Diagnostics;
 
 namespace UnityEngine
 {
-    public static partial class Time
+    public static class Time
     {
         private static readonly Stopwatch s_Watch = Stopwatch.StartNew();
 

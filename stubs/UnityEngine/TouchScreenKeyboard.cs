@@ -5,7 +5,7 @@
 
 namespace UnityEngine
 {
-    public partial class TouchScreenKeyboard
+    public class TouchScreenKeyboard
     {
         public string text { get; set; }
 

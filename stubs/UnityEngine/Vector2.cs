@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public partial struct Vector2
+    public struct Vector2
     {
         public float x, y;
 

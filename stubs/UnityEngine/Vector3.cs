@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public partial struct Vector3
+    public struct Vector3
     {
         public float x, y, z;
 

@@ -3,7 +3,7 @@
  */
 namespace UnityEngine
 {
-    public partial struct Vector4
+    public struct Vector4
     {
         public float x, y, z, w;
 

@@ -14,7 +14,7 @@ using System.Threading;
 
 namespace UnityEngine
 {
-    public partial class WWW : IDisposable, IEnumerator
+    public class WWW : IDisposable, IEnumerator
     {
         static readonly HttpClient s_client = new HttpClient();
 

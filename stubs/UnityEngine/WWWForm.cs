@@ -7,7 +7,7 @@ using System.Text;
 
 namespace UnityEngine
 {
-    public partial class WWWForm
+    public class WWWForm
     {
         readonly StringBuilder _body = new StringBuilder();
 
