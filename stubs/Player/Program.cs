@@ -147,11 +147,6 @@ public static class Program
         return 0;
     }
 
-    static IEnumerable<GameObject> Roots()
-    {
-        foreach (var go in PlayerLoop.SceneRoots()) yield return go;
-    }
-
     static string PathOf(Transform t)
     {
         return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
@@ -161,7 +156,7 @@ public static class Program
     static GameObject FindPath(string path)
     {
         var found = new List<GameObject>();
-        foreach (var root in Roots()) Collect(root.transform, path, found);
+        foreach (var root in PlayerLoop.SceneRoots()) Collect(root.transform, path, found);
         foreach (var go in found)
             if (PathOf(go.transform) == path) return go;
         if (found.Count == 1) return found[0];
@@ -181,12 +176,12 @@ public static class Program
     static string DumpScreen()
     {
         var sb = new StringBuilder("---- screen ----\n");
-        foreach (var root in Roots())
+        foreach (var root in PlayerLoop.SceneRoots())
         {
             if (root.activeInHierarchy && root.transform is RectTransform) Dump(root.transform, 0, sb);
         }
         foreach (var label in GUI.drawn) sb.Append("[GUI] ").Append(label).Append('\n');
-        foreach (var root in Roots())
+        foreach (var root in PlayerLoop.SceneRoots())
             foreach (var a in root.GetComponentsInChildren<AudioSource>())
                 if (a.isPlaying) sb.AppendFormat("[audio] {0}: {1}, volume {2:0.00}{3}{4}\n", a.name, a.clip.name, a.volume, a.loop ? ", loop" : "", a.mute ? ", muted" : "");
         if (GUIUtility.systemCopyBuffer != "") sb.Append("[clipboard] ").Append(GUIUtility.systemCopyBuffer.Replace("\n", "\\n")).Append('\n');
