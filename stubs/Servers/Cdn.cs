@@ -56,9 +56,9 @@ public static class Cdn
                 }
                 var text = Encoding.UTF8.GetBytes(sb.ToString());
                 all.Append(sb);
-                var fmt = lang == "cn" ? "" : "--l" + lang;
-                s_Files[kv.Key + "/filelist" + fmt + ".txt"] = text;
-                s_Files[kv.Key + "/filelist" + (lang == "cn" ? "--q2" : fmt + "-q2") + ".txt"] = text;
+                var tag = lang == "cn" ? "" : "--l" + lang;
+                s_Files[kv.Key + "/filelist" + tag + ".txt"] = text;
+                s_Files[kv.Key + "/filelist" + (lang == "cn" ? "--q2" : tag + "-q2") + ".txt"] = text;
             }
             foreach (var f in kv.Value) s_Files[kv.Key + "/" + f.Key] = f.Value;
             FlistVersions[kv.Key] = Version(Encoding.UTF8.GetBytes(all.ToString()));
