@@ -29,7 +29,7 @@ public class LangTest
     [Fact]
     public void NumbersFollowTheBuildLanguage()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "own2_lang_" + Path.GetRandomFileName());
+        string dir = Path.Combine(Path.GetTempPath(), "client_lang_" + Path.GetRandomFileName());
         Directory.CreateDirectory(dir);
         File.WriteAllText(Path.Combine(dir, "builder_config.txt"), "lang_id=tw\nly_name=kl\nlocal_version=2.0.1\nis_shenhe=1\n");
         Application.Configure(dir, dir, Path.Combine(dir, "data"), Path.Combine(dir, "cache"));
