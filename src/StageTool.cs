@@ -31,12 +31,12 @@ public class StageTool
         };
         int tindex = 0;
         int position = 0;
-        Rect currentPositon = new Rect(0,0,(float)wid,(float)hgt);
+        Rect currentPositon = new Rect(0,0,wid,hgt);
         char[] newOrder = order.ToCharArray();
         for (tindex = 0; tindex < 8; tindex++)
         {
             // Order must hold at least eight characters, each from 0 to 7, or the indexing throws.
-            position = (int)(newOrder[tindex] - '0');
+            position = newOrder[tindex] - '0';
             var daPosition = MENU_CONSTANT[position];
             currentPositon.x = daPosition[0];
             currentPositon.y = daPosition[1];
@@ -48,7 +48,7 @@ public class StageTool
 
         for (tindex = 0; tindex < 8; tindex++)
         {
-            position = (int)(newOrder[tindex] - '0');
+            position = newOrder[tindex] - '0';
             var daPosition = MENU_CONSTANT[position];
             currentPositon.x = daPosition[0];
             currentPositon.y = daPosition[1];
