@@ -38,9 +38,9 @@ public static class SkillConfigManager
         }
         else
         {
-            if ((string.IsNullOrEmpty(name) == false))
+            if (string.IsNullOrEmpty(name) == false)
             {
-                Log.LogError("找不到技能配置文件:" + name + "，找王明", new object[0]);
+                Log.LogError("找不到技能配置文件:" + name + "，找王明");
             }
             return null;
         }
