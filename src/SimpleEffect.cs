@@ -223,7 +223,6 @@ public class SimpleEffect
         _eft_go = _cache.Get(_res_name);
         if (_eft_go == null)
         {
-            bool is_ui_effect = this.is_ui_effect;
             PrefabBundle pb = BundleManager.GetBundle<PrefabBundle>(_res_name, is_ui_effect);
             // 调试模式下，是否应该检查！
             if (FileManager.DumpUnDone && !pb.IsDone)
