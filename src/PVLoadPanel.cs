@@ -163,11 +163,10 @@ internal class PVLoadPanel : MyPanel2
     private void UpdateUI_Buttons(string lang_id1, string lang_id2)
     {
         string text1 = null, text2 = null;
-        // The object cast makes this a reference check against null; a null id leaves that
-        // button's text null.
-        if ((object)lang_id1 != null)
+        // A null id leaves that button's text null.
+        if (lang_id1 != null)
             text1 = Lang.GetString(lang_id1);
-        if ((object)lang_id2 != null)
+        if (lang_id2 != null)
             text2 = Lang.GetString(lang_id2);
 
         SetTextAndActive("btn_left", text1);
