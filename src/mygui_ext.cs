@@ -589,7 +589,7 @@ public static class mygui_ext
     /// One queue shared by all FindChild calls. Every path through FindChildDirect leaves it empty,
     /// either cleared on a hit or drained on a miss.
     /// </summary>
-    static Queue<Transform> s_findchild_stack = new Queue<Transform>();
+    static Queue<Transform> s_findchild_queue = new Queue<Transform>();
     static Transform FindChild(Transform t, string id, bool check_visible, bool raise_error)
     {
         // An empty or null id returns null without logging.
@@ -604,12 +604,12 @@ public static class mygui_ext
         if (id.IndexOf('/') >= 0)
         {
             string[] path = id.Split('/');
-            foreach (string idx in path)
+            foreach (string segment in path)
             {
                 // Each path segment is searched breadth-first under the previous match, so
                 // segments need not be direct children. Example: "a/b" finds b anywhere below the
                 // first a that is found.
-                t = FindChildDirect(t, idx, check_visible);
+                t = FindChildDirect(t, segment, check_visible);
                 if (t == null)
                 {
                     if (raise_error) Log.LogError("FindChild failed, id:{0}", id);
@@ -631,7 +631,7 @@ public static class mygui_ext
     }
     static Transform FindChildDirect(Transform t, string id, bool check_visible)
     {
-        var que = s_findchild_stack;
+        var que = s_findchild_queue;
         que.Enqueue(t);
 
         while (que.Count > 0)
@@ -867,6 +867,6 @@ public static class mygui_ext
         Transform root = sr.transform;
         // Distance is measured from the ScrollRect's own pivot, with the content's children as
         // candidates.
-        return FindCenterItem(root, sr.content as Transform);
+        return FindCenterItem(root, sr.content);
     }
 }
