@@ -41,10 +41,10 @@ public static class UISoundHelper
                 _last_click_fc = CurrentFC;
                 break;
             case 1:
-                PlaySound(50010);
+                PlaySound(SoundDefs.ID_BUTTON_1);
                 break;
             default:
-                PlaySound(50017);
+                PlaySound(SoundDefs.ID_BUTTON_3);
                 break;
         }
     }
@@ -60,14 +60,14 @@ public static class UISoundHelper
         }
         if(bhv==null||!bhv.IsActive())
         {
-            PlaySound(50017);
+            PlaySound(SoundDefs.ID_BUTTON_3);
         }
     }
     public static void OnChange(UIBehaviour bhv)
     {
         if(bhv is Toggle || bhv is ToggleGroup)
         {
-            PlaySound(50017);
+            PlaySound(SoundDefs.ID_BUTTON_3);
         }
     }
 
@@ -75,7 +75,7 @@ public static class UISoundHelper
     {
         if (_last_click_fc == CurrentFC)
         {
-            PlaySound(50010);
+            PlaySound(SoundDefs.ID_BUTTON_1);
         }
     }
 
@@ -83,7 +83,7 @@ public static class UISoundHelper
     {
         if (_last_click_fc == CurrentFC)
         {
-            PlaySound(50010);
+            PlaySound(SoundDefs.ID_BUTTON_1);
         }
     }
 
