@@ -45,10 +45,10 @@ public static class MySystemInfo
     {
         // Bytes per mebibyte. Integer division drops the remainder, so 52,428,800 bytes prints as
         // 50 and 1,572,863 prints as 1.
-        int cc_num = 1024 * 1024;
+        int bytes_per_mb = 1024 * 1024;
         // Gives a compact line such as mem:50,120/200, with the managed heap first and then total
         // allocated over total reserved.
-        return string.Format("mem:{0},{1}/{2}", System.GC.GetTotalMemory(false)/cc_num, Profiler.GetTotalAllocatedMemory()/cc_num, Profiler.GetTotalReservedMemory()/cc_num);
+        return string.Format("mem:{0},{1}/{2}", System.GC.GetTotalMemory(false)/bytes_per_mb, Profiler.GetTotalAllocatedMemory()/bytes_per_mb, Profiler.GetTotalReservedMemory()/bytes_per_mb);
     }
 
     public static void DumpLeakMemory()
