@@ -25,7 +25,7 @@ public class WWWLoaderEx : IProgress
     int _param_total_size;
 
     bool _has_use_ip = false;
-    bool _has_user_url = false;
+    bool _has_use_url = false;
 
     string _used_url;
     string _used_host;
@@ -158,7 +158,7 @@ public class WWWLoaderEx : IProgress
         _param_form = form;
 
         _has_use_ip = false;
-        _has_user_url = false;
+        _has_use_url = false;
         _used_url = null;
 
         StartLoad(true, prefer_url);
@@ -171,7 +171,7 @@ public class WWWLoaderEx : IProgress
             if (is_first && prefer_url)
             {
                 _used_url = _param_url;
-                _has_user_url = true;
+                _has_use_url = true;
                 if (enable_info)
                     Log.LogInfo("WWWLoaderEx.StartLoad, use url. _param_url:{0}", _param_url);
             }
@@ -182,11 +182,11 @@ public class WWWLoaderEx : IProgress
                 if (enable_info)
                     Log.LogInfo("WWWLoaderEx.StartLoad, use ip. _param_url:{0}, _param_ip:{1}, _used_url:{2}, host:{3}", _param_url, _param_ip, _used_url, _used_host);
             }
-            else if (!_has_user_url)
+            else if (!_has_use_url)
             {
                 _used_url = _param_url;
                 _used_host = null;
-                _has_user_url = true;
+                _has_use_url = true;
                 if (enable_info)
                     Log.LogInfo("WWWLoaderEx.StartLoad, use url. _param_url:{0}", _param_url);
             }
