@@ -70,13 +70,13 @@ namespace resource
         /// </summary>
         public ResUseInfo GetOrCreate(string name)
         {
-            ResUseInfo chuse;
-            if (!_maps.TryGetValue(name, out chuse)) 
+            ResUseInfo info;
+            if (!_maps.TryGetValue(name, out info)) 
             {
-                chuse = new ResUseInfo(name);
-                _maps.Add(name, chuse);
+                info = new ResUseInfo(name);
+                _maps.Add(name, info);
             }
-            return chuse;
+            return info;
         }
     }
 }
