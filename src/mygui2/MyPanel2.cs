@@ -88,8 +88,7 @@ namespace mygui2
             set
             {
                 // UIManager.UpdateAlpha runs only when the flag actually changes.
-                bool flag = _hide_flag == value;
-                if (!flag)
+                if (_hide_flag != value)
                 {
                     _hide_flag = value;
                     UIManager.UpdateAlpha(_info);
@@ -107,11 +106,9 @@ namespace mygui2
             {
                 // Writes are ignored while no hide flag is set, so fading hideAlpha does nothing
                 // on a panel that hides nothing.
-                bool flag = _hide_flag == HideFlag.None;
-                if (!flag)
+                if (_hide_flag != HideFlag.None)
                 {
-                    flag = _hide_alpha == value;
-                    if (!flag)
+                    if (_hide_alpha != value)
                     {
                         _hide_alpha = value;
                         UIManager.UpdateAlpha(_info);
@@ -128,15 +125,13 @@ namespace mygui2
             }
             set
             {
-                bool flag = _self_alpha == value;
-                if (!flag)
+                if (_self_alpha != value)
                 {
                     _self_alpha = value;
                     UIManager.UpdateAlpha(_info);
                     // Only a built screenshot backdrop is retinted; solid and texture backdrops
                     // keep their colour.
-                    flag = (_background_mode != BackgroundMode.Screenshot || _back_img == null);
-                    if (!flag)
+                    if (_background_mode == BackgroundMode.Screenshot && _back_img != null)
                     {
                         _back_img.color = GetBackScreenColor();
                     }
@@ -164,14 +159,12 @@ namespace mygui2
             }
             set
             {
-                bool flag = _mouse_enabled == value;
-                if (!flag)
+                if (_mouse_enabled != value)
                 {
                     _mouse_enabled = value;
                     // _info exists only from the start of _Show until Hide; before then the stored
                     // flag is applied when _Show creates the info.
-                    flag = (_info == null);
-                    if (!flag)
+                    if (_info != null)
                     {
                         _info.ray.enabled = value;
                     }
@@ -223,9 +216,8 @@ namespace mygui2
         /// </summary>
         protected override string GetSelfResId()
         {
-            bool use_local_res = _use_local_res;
             string result;
-            if (use_local_res)
+            if (_use_local_res)
             {
                 result = null;
             }
@@ -242,12 +234,10 @@ namespace mygui2
         /// </summary>
         protected void ChangeDepth(int value)
         {
-            bool flag = _depth == value;
-            if (!flag)
+            if (_depth != value)
             {
                 _depth = value;
-                flag = (_info == null);
-                if (!flag)
+                if (_info != null)
                 {
                     UIManager.UpdateOrder(_info);
                 }
@@ -300,8 +290,7 @@ namespace mygui2
 
         private void CollectResUse(ResUseInfo info)
         {
-            bool flag = _bundle != null;
-            if (flag)
+            if (_bundle != null)
             {
                 _bundle.CollectResUse(info);
             }
@@ -322,27 +311,19 @@ namespace mygui2
 
         public void Show()
         {
-            bool show = _show;
             // Showing an already shown panel tears it down fully and builds it again.
-            if (show)
+            if (_show)
             {
                 Hide();
             }
             StopTasks();
             _show = true;
             _show_panel_list.Add(this);
-            bool is_debug = _is_debug;
-            if (is_debug)
+            if (_is_debug)
             {
-                Log.LogInfo("Panel.Show, res_name:{0}, time:{1}, frameCount:{2}", new object[]
-                {
-                    _res_name,
-                    Time.time,
-                    Time.frameCount
-                });
+                Log.LogInfo("Panel.Show, res_name:{0}, time:{1}, frameCount:{2}", _res_name, Time.time, Time.frameCount);
             }
-            bool flag = _background_mode == BackgroundMode.Texture;
-            if (flag)
+            if (_background_mode == BackgroundMode.Texture)
             {
                 // A texture backdrop is switched to a screenshot backdrop before anything is
                 // built.
@@ -353,29 +334,24 @@ namespace mygui2
             _hide_alpha = 0f;
             _self_alpha = 1f;
             // Full-screen backdrop modes force both hide flags on.
-            flag = (_background_mode == BackgroundMode.Texture || _background_mode == BackgroundMode.Screenshot);
-            if (flag)
+            if (_background_mode == BackgroundMode.Texture || _background_mode == BackgroundMode.Screenshot)
             {
                 _hide_flag = (HideFlag.HideGlobalUI | HideFlag.HideOtherPanel);
             }
-            flag = (_hide_flag != HideFlag.None);
-            if (flag)
+            if (_hide_flag != HideFlag.None)
             {
                 _hide_alpha = 1f;
             }
-            flag = (_show_mode == ShowMode.Modal);
-            if (flag)
+            if (_show_mode == ShowMode.Modal)
             {
                 // Modal panels start with raycasts off and skip UIChain.InitMouseEnabled in _Show.
                 _mouse_enabled = false;
             }
-            flag = (OnStartShowEvent != null);
-            if (flag)
+            if (OnStartShowEvent != null)
             {
                 OnStartShowEvent(this);
             }
-            flag = (_task == null);
-            if (flag)
+            if (_task == null)
             {
                 // One task per panel, created on first show and reused by later shows.
                 _task = new Task(true);
@@ -390,27 +366,22 @@ namespace mygui2
         private IEnumerator _Show()
         {
             int frameCount = Time.frameCount;
-            string text = GetType().Name;
+            string class_name = GetType().Name;
             // Lower-cased file name without extension, for example "UI/Shop.prefab" gives "shop"
             // and, on the bundle path, the bundle "ui_shop".
-            string text2 = (_res_name != null) ? Path.GetFileNameWithoutExtension(_res_name).ToLower() : null;
-            _info = UIManager.CreatePanelInfo(text, this);
+            string file_name = (_res_name != null) ? Path.GetFileNameWithoutExtension(_res_name).ToLower() : null;
+            _info = UIManager.CreatePanelInfo(class_name, this);
             _info.ray.enabled = _mouse_enabled;
             // _ShowCleanup releases the panel info when this task ends before a layout was
             // assigned.
-            Task.SetLeave(new Action(_ShowCleanup));
-            bool use_local_res = _use_local_res;
-            GameObject gameObject;
-            if (use_local_res)
+            Task.SetLeave(_ShowCleanup);
+            GameObject go;
+            if (_use_local_res)
             {
-                bool flag = _res_name == null;
-                if (flag)
+                if (_res_name == null)
                 {
-                    gameObject = new GameObject(text, new Type[]
-                    {
-                        typeof(RectTransform)
-                    });
-                    gameObject.SetActive(false);
+                    go = new GameObject(class_name, typeof(RectTransform));
+                    go.SetActive(false);
                 }
                 else
                 {
@@ -418,28 +389,24 @@ namespace mygui2
                     // Marking the prefab inactive makes the instance start inactive, so it stays
                     // inactive through Bind1 and parenting until SetActive(true).
                     original.SetActive(false);
-                    gameObject = (UnityEngine.Object.Instantiate(original) as GameObject);
-                    gameObject.name = text2;
-                    UIResPool.instance.ReloadFonts(gameObject);
+                    go = UnityEngine.Object.Instantiate(original) as GameObject;
+                    go.name = file_name;
+                    UIResPool.instance.ReloadFonts(go);
                 }
             }
             else
             {
-                string name2 = "ui_" + text2;
-                _bundle = BundleManager.GetBundle<UIBundle2>(name2, true);
+                string bundle_name = "ui_" + file_name;
+                _bundle = BundleManager.GetBundle<UIBundle2>(bundle_name, true);
                 _res_pack = new UIResPack(true);
                 // Every attached logic adds its dependencies to the pack before the wait below.
-                ForeachLogic(delegate (UILogic x)
-                {
-                    x.OnCollectDepends(_res_pack);
-                });
+                ForeachLogic(x => x.OnCollectDepends(_res_pack));
                 while (!_bundle.IsDone || !_res_pack.IsDone)
                 {
                     yield return null;
                 }
                 // _is_fastest skips both the DelayShow wait and the frame-budget wait.
-                bool is_fastest = _is_fastest;
-                if (!is_fastest)
+                if (!_is_fastest)
                 {
                     while (Time.time < _time_can_show)
                     {
@@ -455,26 +422,23 @@ namespace mygui2
                 {
                     yield return null;
                 }
-                gameObject = (_bundle.Build() as GameObject);
-                bool flag2 = gameObject == null;
-                if (flag2)
+                go = _bundle.Build() as GameObject;
+                if (go == null)
                 {
                     // A failed build ends the coroutine with _go still null, so the leave cleanup
                     // hides and drops the panel info.
                     yield break;
                 }
-                gameObject.name = text2;
+                go.name = file_name;
             }
-            bool flag4 = _background_mode != BackgroundMode.None;
-            if (flag4)
+            if (_background_mode != BackgroundMode.None)
             {
                 // Built before the layout is parented, so the backdrop is the earlier sibling
                 // under _info.rt and is drawn beneath the layout.
                 InitBackground();
             }
-            _go = gameObject;
-            bool mouse_enabled = _mouse_enabled;
-            if (mouse_enabled)
+            _go = go;
+            if (_mouse_enabled)
             {
                 UIChain.InitMouseEnabled(_go, _show_mode);
             }
@@ -483,8 +447,7 @@ namespace mygui2
             UIManager.ShowPanel(_info);
             _go.transform.SetParent(_info.rt, false);
             _go.SetActive(true);
-            bool flag3 = _show_effect != ShowEffect.None;
-            if (flag3)
+            if (_show_effect != ShowEffect.None)
             {
                 PlayShowEffect(true, _show_effect);
             }
@@ -494,8 +457,7 @@ namespace mygui2
         {
             // Acts only when a panel info exists but no layout was ever assigned, that is, when
             // the show stopped early.
-            bool flag = _go != null || _info == null;
-            if (!flag)
+            if (_go == null && _info != null)
             {
                 UIManager.HidePanel(_info, true);
                 _info = null;
@@ -505,11 +467,9 @@ namespace mygui2
         public void Hide()
         {
             // Does nothing unless shown, so calling it twice is harmless.
-            bool show = _show;
-            if (show)
+            if (_show)
             {
-                bool flag = OnStartHideEvent != null;
-                if (flag)
+                if (OnStartHideEvent != null)
                 {
                     OnStartHideEvent(this);
                 }
@@ -518,8 +478,7 @@ namespace mygui2
                 _show = false;
                 _show_panel_list.Remove(this);
                 Unbind1();
-                flag = (_go != null);
-                if (flag)
+                if (_go != null)
                 {
                     // The built layout is handed back to UIBundle2.Unload on both the bundle and
                     // the local path.
@@ -530,16 +489,14 @@ namespace mygui2
                 _info = null;
                 _res_pack = null;
                 _bundle = null;
-                flag = (_back_screen != null);
-                if (flag)
+                if (_back_screen != null)
                 {
                     // The screenshot is released here because nothing else owns it.
                     _back_screen.Release();
                     _back_screen = null;
                 }
                 _back_img = null;
-                flag = (OnHideEvent != null);
-                if (flag)
+                if (OnHideEvent != null)
                 {
                     // Cleared before the call, so a handler that shows the panel again may
                     // subscribe for that showing.
@@ -590,8 +547,8 @@ namespace mygui2
             sb.AppendFormat("{0}Panels\n", prefix);
             foreach (MyPanel2 myPanel in _show_panel_list)
             {
-                string text = string.Format("{0}({1})", myPanel.GetType(), myPanel._res_name);
-                sb.AppendFormat("{0}  {1}\n", prefix, text);
+                string name = string.Format("{0}({1})", myPanel.GetType(), myPanel._res_name);
+                sb.AppendFormat("{0}  {1}\n", prefix, name);
                 UIResPack resPack = myPanel._res_pack;
                 if (resPack != null)
                 {
@@ -609,18 +566,18 @@ namespace mygui2
 
         private void InitBackground()
         {
-            GameObject gameObject = UIManager.CreateEmptyGo("__background__");
-            RectTransform rectTransform = gameObject.transform as RectTransform;
+            GameObject go = UIManager.CreateEmptyGo("__background__");
+            RectTransform rectTransform = go.transform as RectTransform;
             rectTransform.SetParent(_info.rt, false);
             // Z of 500 pushes the backdrop back along the panel's depth axis.
             rectTransform.localPosition = new Vector3(0f, 0f, 500f);
-            BackgroundBehaviour backgroundBehaviour = gameObject.AddComponent<BackgroundBehaviour>();
+            BackgroundBehaviour backgroundBehaviour = go.AddComponent<BackgroundBehaviour>();
             backgroundBehaviour.Init(this);
             switch (_background_mode)
             {
                 case BackgroundMode.SolidColor:
                 {
-                    Image image = gameObject.AddComponent<Image>();
+                    Image image = go.AddComponent<Image>();
                     image.color = ((_background_color != null) ? _background_color.Value : DEF_SOLID_COLOR);
                     _back_img = image;
                     mygui_ext.AlignFullSize(rectTransform);
@@ -628,10 +585,10 @@ namespace mygui2
                 }
                 case BackgroundMode.Texture:
                 {
-                    RawImage rawImage = gameObject.AddComponent<RawImage>();
+                    RawImage rawImage = go.AddComponent<RawImage>();
                     mygui_ext.SetRawImage(rawImage, _background_res_id);
                     _back_img = rawImage;
-                    AspectRatioFitter aspectRatioFitter = gameObject.AddComponent<AspectRatioFitter>();
+                    AspectRatioFitter aspectRatioFitter = go.AddComponent<AspectRatioFitter>();
                     aspectRatioFitter.aspectMode = AspectRatioFitter.AspectMode.HeightControlsWidth;
                     // Height drives width at a 2:1 ratio, so a 1080-unit-tall panel gets a
                     // 2160-unit-wide texture centred horizontally.
@@ -644,11 +601,11 @@ namespace mygui2
                 case BackgroundMode.Screenshot:
                 {
                     _back_screen = new Screenshot(_ss_type);
-                    RawImage rawImage2 = gameObject.AddComponent<RawImage>();
-                    rawImage2.texture = _back_screen.Texture;
-                    rawImage2.color = GetBackScreenColor();
-                    rawImage2.material = GraphicAssets.backgroundGraphicMaterial;
-                    _back_img = rawImage2;
+                    RawImage rawImage = go.AddComponent<RawImage>();
+                    rawImage.texture = _back_screen.Texture;
+                    rawImage.color = GetBackScreenColor();
+                    rawImage.material = GraphicAssets.backgroundGraphicMaterial;
+                    _back_img = rawImage;
                     mygui_ext.AlignFullSize(rectTransform);
                     // Full size plus 10 units past the bottom and top edges.
                     rectTransform.offsetMin = new Vector2(0f, -10f);
@@ -737,13 +694,11 @@ namespace mygui2
 
         public virtual void OnClickBelow(string btn_id)
         {
-            bool hide_when_click_below = _hide_when_click_below;
-            if (hide_when_click_below)
+            if (_hide_when_click_below)
             {
                 // One button id can be exempted, so a click on that button below the panel keeps
                 // it open.
-                bool flag = btn_id == _hide_when_click_below_ignore_btn_id;
-                if (flag)
+                if (btn_id == _hide_when_click_below_ignore_btn_id)
                 {
                     return;
                 }
@@ -756,13 +711,11 @@ namespace mygui2
         /// </summary>
         public void PlayHide()
         {
-            bool flag = OnStartPlayHideEvent != null;
-            if (flag)
+            if (OnStartPlayHideEvent != null)
             {
                 OnStartPlayHideEvent(this);
             }
-            bool flag2 = _show_effect != ShowEffect.None;
-            if (flag2)
+            if (_show_effect != ShowEffect.None)
             {
                 PlayHide(_show_effect);
             }
@@ -774,8 +727,7 @@ namespace mygui2
 
         public void PlayHide(ShowEffect effect)
         {
-            bool show = _show;
-            if (!show)
+            if (!_show)
             {
                 return;
             }
@@ -810,7 +762,7 @@ namespace mygui2
             {
                 // For a hide, Hide is registered as the task's leave action, so the panel is torn
                 // down when the effect task ends.
-                Task.SetLeave(new Action(Hide));
+                Task.SetLeave(Hide);
             }
             // OnEffectEndEvent fires only after every sub-task has finished.
             while (Task.IsSubTaskRuning())
@@ -843,7 +795,7 @@ namespace mygui2
             Vector2 origin = rectTransform.anchoredPosition;
             // Integer division: a 1080-pixel screen gives 180 and a 1000-pixel screen gives 166,
             // measured downward from the layout's resting position.
-            Vector2 offset = new Vector2(0f, (float)(Screen.height / 6));
+            Vector2 offset = new Vector2(0f, Screen.height / 6);
             Vector2 hidden = origin - offset;
             if (is_show)
             {
