@@ -452,11 +452,11 @@ namespace mygui2
 
             _builder.Reset();
             _builder.AppendCharList(fmt, text);
-            return _builder.ConvertAll(tc);
+            return _builder.ConvertAll(ToSprite);
 
             // Every id produced by the builder is resolved in the common atlas, and a missing one
             // is logged but still returned as a null entry.
-            Sprite tc(string id)
+            Sprite ToSprite(string id)
             {
                 var sp = info.GetSprite(id);
                 if (sp == null) Log.LogError("GetSpriteList, sprite not found, id:{0}", id);
