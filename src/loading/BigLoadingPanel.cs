@@ -71,9 +71,9 @@ namespace loading
 
 		private void AddLogo()
 		{
-			RawImage clone = this.gameObject.FindChild<RawImage>("logo", false, false);
-			if (clone != null) {
-				clone.texture = Resources.Load("images/loading/logo", typeof(Texture2D)) as Texture2D;
+			RawImage logo = this.gameObject.FindChild<RawImage>("logo", false, false);
+			if (logo != null) {
+				logo.texture = Resources.Load("images/loading/logo", typeof(Texture2D)) as Texture2D;
 			}
 
 		}
