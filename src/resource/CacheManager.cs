@@ -240,8 +240,8 @@ namespace resource
 
 				// 移到完整列表中. The maps take the entry as InitCache reads it back after a restart;
 				// the shared entry keeps its server basepath for a later download.
-				var sss = FileListUtils.FormatLine(info.rel_pathname, info.version_str, info.size);
-				var local = FileListUtils.ParseFilelist ("file:///" + _asset_path, sss) [rel_pathname];
+				var line = FileListUtils.FormatLine(info.rel_pathname, info.version_str, info.size);
+				var local = FileListUtils.ParseFilelist ("file:///" + _asset_path, line) [rel_pathname];
 				local.valid = true;
 				info.lost_type = LostType.None;
 				_losted_map.Remove (rel_pathname);
@@ -250,7 +250,7 @@ namespace resource
 
 				// 统计文件列表
 				fname = GetLocalFilelistName ();
-				File.AppendAllText(fname, sss);
+				File.AppendAllText(fname, line);
 			}
 
 			return true;
@@ -260,8 +260,8 @@ namespace resource
 		{
 			string fname = GetLocalFilelistName ();
 			// Appends a line with version "0" and size 0 for the path. Neither map changes.
-			var sss = FileListUtils.FormatLine(info.rel_pathname, "0", 0);
-			File.AppendAllText (fname, sss);
+			var line = FileListUtils.FormatLine(info.rel_pathname, "0", 0);
+			File.AppendAllText (fname, line);
 		}
 
 		// 上报损失的文件（比如：文件不存在了），需要临时下载用
