@@ -231,8 +231,8 @@ namespace mygui2
             var rt = go.transform as RectTransform;
             if (rt == null) return false;
             
-            var size = rt.rect.center;
-            var pos = rt.localToWorldMatrix.MultiplyPoint3x4(size);
+            var center = rt.rect.center;
+            var pos = rt.localToWorldMatrix.MultiplyPoint3x4(center);
             var pos2 = RectTransformUtility.WorldToScreenPoint(RootCamera, pos);
             var go2 = HitTest(pos2);
             if (go2.IsChildOf(go)) return true;
