@@ -61,8 +61,8 @@ public static class BaseAppLoader
 	{
 		string filename = resource.FileList.Filename;
 		string key = type + "-" + filename;
-		global::LocalIniFile localIniFile = global::AppLoader.local_version_info;
-		localIniFile.SetFlistVer(key, "0");
+		global::LocalIniFile local_vi = global::AppLoader.local_version_info;
+		local_vi.SetFlistVer(key, "0");
 	}
 
 	/// <summary>
@@ -70,30 +70,30 @@ public static class BaseAppLoader
 	/// </summary>
 	private static string DecompressFilelist(WWWLoaderEx loader)
 	{
-		byte[] array = loader.Bytes;
-		bool flag = false;
+		byte[] bytes = loader.Bytes;
+		bool is_compressed = false;
 		// Only the first 1024 bytes, or fewer for a short file, are sampled. An empty array is
 		// treated as text and becomes an empty string.
-		int num = Mathf.Min(1024, array.Length);
-		for (int i = 0; i < num; i++)
+		int count = Mathf.Min(1024, bytes.Length);
+		for (int i = 0; i < count; i++)
 		{
-			byte b = array[i];
+			byte b = bytes[i];
 			// CR and LF are allowed. Any other byte outside printable ASCII 32 to 126, including
 			// tab or a UTF-8 lead byte, marks the data as compressed.
 			if (b != 13 && b != 10)
 			{
 				if (b < 32 || b > 126)
 				{
-					flag = true;
+					is_compressed = true;
 					break;
 				}
 			}
 		}
-		if (flag)
+		if (is_compressed)
 		{
-			array = ZipUtils.Decompress2(array);
+			bytes = ZipUtils.Decompress2(bytes);
 		}
-		return System.Text.Encoding.UTF8.GetString(array);
+		return System.Text.Encoding.UTF8.GetString(bytes);
 	}
 
 	/// <summary>
@@ -142,15 +142,15 @@ public static class BaseAppLoader
 	{
 		// Every non-bundle share file is expected to be compressed and is decoded as UTF-8 before
 		// dispatch by path prefix.
-		string @string = ZipUtils.Decompress2(data, System.Text.Encoding.UTF8);
+		string text = ZipUtils.Decompress2(data, System.Text.Encoding.UTF8);
 		if (rel_pathname.StartsWith("share_data/lang/base_ui"))
 		{
-			Dictionary<string, string> kvps = global::TextParser.ParseIni(@string, null, '=', false);
+			Dictionary<string, string> kvps = global::TextParser.ParseIni(text, null, '=', false);
 			mygui2.UIResPool.AddLang(kvps);
 		}
 		else if (rel_pathname.StartsWith("share_data/lang/base_lang"))
 		{
-			global::Lang.LoadString(@string);
+			global::Lang.LoadString(text);
 		}
 		else
 		{
@@ -224,49 +224,48 @@ public static class BaseAppLoader
 	internal static IEnumerator InitCache()
 	{
 		string local_version = BuilderConfig.local_version;
-		string arg = BaseAppLoader.GetLocalAssetsPath();
+		string base_path = BaseAppLoader.GetLocalAssetsPath();
 		global::Log.LogGameState("InitCache, local_version:{0}, basepath:{1}", new object[]
 		{
 			local_version,
-			arg
+			base_path
 		});
 		int tex_quality = 0;
 		Dictionary<string, resource.FileInfo> filelist = null;
 		string filename = resource.FileList.GetFilename(1);
 		string filename2 = resource.FileList.GetFilename(2);
 		string filename3 = "filelist.txt";
-		List<string> list = new List<string>();
-		list.Add(filename);
-		list.Add(filename2);
-		List<string> list2 = list;
-		if (!list2.Contains(filename3))
+		List<string> names = new List<string>();
+		names.Add(filename);
+		names.Add(filename2);
+		if (!names.Contains(filename3))
 		{
-			list2.Add(filename3);
+			names.Add(filename3);
 		}
 		// Only the first two names are tried, in order. The first one that exists and reads to
 		// non-null bytes ends the loop, even if it parses to no entries.
 		for (int i = 0; i < 2; i++)
 		{
-			string text = list2[i];
-			string text2 = arg + text;
-			if (resource.FileManager.IsFileExist(text2, text))
+			string fname = names[i];
+			string url = base_path + fname;
+			if (resource.FileManager.IsFileExist(url, fname))
 			{
-				byte[] array = resource.FileManager.ReadAllBytes(text2, text, false);
+				byte[] bytes = resource.FileManager.ReadAllBytes(url, fname, false);
 				global::Log.LogGameState("try-load, fname:{0}, url:{1}, bytes:{2}", new object[]
 				{
-					text,
-					text2,
-					(array == null) ? 0 : array.Length
+					fname,
+					url,
+					(bytes == null) ? 0 : bytes.Length
 				});
-				if (array != null)
+				if (bytes != null)
 				{
-					string text3 = System.Text.Encoding.UTF8.GetString(array);
-					filelist = resource.FileListUtils.ParseFilelist(arg, text3, null);
+					string content = System.Text.Encoding.UTF8.GetString(bytes);
+					filelist = resource.FileListUtils.ParseFilelist(base_path, content, null);
 					if (filelist.Count == 0)
 					{
 						global::Log.LogError("load local filelist, empty! fname:{0}", new object[]
 						{
-							text
+							fname
 						});
 					}
 					else
@@ -279,7 +278,7 @@ public static class BaseAppLoader
 						}
 						global::Log.LogGameState("load local filelist, fname:{0}, count:{1}, tex_quality:{2}", new object[]
 						{
-							text,
+							fname,
 							filelist.Count,
 							tex_quality
 						});
@@ -288,24 +287,24 @@ public static class BaseAppLoader
 				}
 			}
 		}
-		bool flag = false;
+		bool is_new_app_ver = false;
 		if (filelist != null)
 		{
-			string text4 = "full_app_ver";
+			string key = "full_app_ver";
 			// The stored app version differs on a fresh install or after an upgrade. The new
 			// version is saved at once, so this block runs once per app version.
-			string @string = MyPlayerPrefs.GetString(text4, null);
-			if (@string != local_version)
+			string saved_version = MyPlayerPrefs.GetString(key, null);
+			if (saved_version != local_version)
 			{
 				global::Log.LogGameState("init full app", new object[0]);
-				flag = true;
-				MyPlayerPrefs.SetString(text4, local_version);
+				is_new_app_ver = true;
+				MyPlayerPrefs.SetString(key, local_version);
 				global::Log.LogGameState("init full app done", new object[0]);
 			}
 		}
 		// Quality is written to config only on that first run and only when a non-empty list was
 		// found, so a quality chosen later by the user is not overwritten.
-		if (flag && tex_quality != 0)
+		if (is_new_app_ver && tex_quality != 0)
 		{
 			global::App.config.tex_quality = tex_quality;
 			global::App.config.SaveConfig();
@@ -473,7 +472,7 @@ public static class BaseAppLoader
 		// the player has not confirmed before.
 		if (!Application.isEditor && App.sdk.GetNetType() != NetType.WIFI && !BaseAppLoader.has_confirm_update_res)
 		{
-			float size_m = (float)cache_loader.GetTotal() / 1024f / 1024f;
+			float size_m = cache_loader.GetTotal() / 1024f / 1024f;
 			// Tiny totals skip the prompt. The 0.001 MB threshold is about 1049 bytes, and 2621440
 			// bytes would show as "2.5M".
 			if (size_m >= 0.001f)
@@ -533,8 +532,8 @@ public static class BaseAppLoader
 			if (resource.CacheManager.IOExceptionError != null)
 			{
 				global::BaseLoader.QuitGamePanel panel = new global::BaseLoader.QuitGamePanel();
-				string arg = resource.CacheManager.IOExceptionError;
-				panel.Show("Error:" + arg, false);
+				string io_error = resource.CacheManager.IOExceptionError;
+				panel.Show("Error:" + io_error, false);
 				while (true)
 				{
 					yield return null;
@@ -822,16 +821,16 @@ public static class BaseAppLoader
 	/// </summary>
 	public static IEnumerator pv_UpdateRes(int pv, bool cancelable)
 	{
-		PVLoadPanel _pv_load_panel = BaseAppLoader._pv_load_panel;
-		if ((_pv_load_panel) == null)
-			{_pv_load_panel = (BaseAppLoader._pv_load_panel = new PVLoadPanel());}
-		if (!_pv_load_panel.IsShow)
+		PVLoadPanel panel = BaseAppLoader._pv_load_panel;
+		if (panel == null)
+			{panel = (BaseAppLoader._pv_load_panel = new PVLoadPanel());}
+		if (!panel.IsShow)
 		{
-			_pv_load_panel.want_pv = pv;
-			_pv_load_panel.cancelable = cancelable;
-			_pv_load_panel.Show();
+			panel.want_pv = pv;
+			panel.cancelable = cancelable;
+			panel.Show();
 		}
-		while (_pv_load_panel.IsShow)
+		while (panel.IsShow)
 		{
 			yield return 100;
 		}
@@ -879,20 +878,20 @@ public static class BaseAppLoader
 		cur = cur / 1024f / 1024f;
 		max = max / 1024f / 1024f;
 		// A max of zero gives a NaN or infinite float percentage rather than an exception.
-		float num = (float)cur * 100f / max;
+		float percent = cur * 100f / max;
 		if (BuilderConfig.is_app_store)
 		{
-			return string.Format("({0:N2}%)", num);
+			return string.Format("({0:N2}%)", percent);
 		}
 		else
 		{
 			if (BuilderConfig.lang_id == "cn1")
 			{
-				return string.Format("{0:N2}/{1:N2}兆 ({2:N2}%)", cur, max, num);
+				return string.Format("{0:N2}/{1:N2}兆 ({2:N2}%)", cur, max, percent);
 			}
 			else
 			{
-				return string.Format("{0:N2}/{1:N2}M ({2:N2}%)", cur, max, num);
+				return string.Format("{0:N2}/{1:N2}M ({2:N2}%)", cur, max, percent);
 			}
 		}
 	}
