@@ -654,7 +654,7 @@ public static class BaseAppLoader
 				{
 					global::BaseMM.big_loading.SetLoadingTitle(global::LocalLang.GetLang("stat_load_share_datas"));
 					List<string> names = BaseAppLoader.GetShareDataNames();
-					yield return global::Task.Call(BaseAppLoader.LoadAndParseDatas(names, new ParseDataHandler(BaseAppLoader.ParseShareData), new ParseAssetHandler(BaseAppLoader.ParseShareAsset), "ShareAssets"));
+					yield return global::Task.Call(BaseAppLoader.LoadAndParseDatas(names, new ParseDataHandler(BaseAppLoader.ParseShareData), new ParseAssetHandler(BaseAppLoader.ParseShareAsset), LoadDataState.ShareAssets));
 					BaseAppLoader.InitSharedAssetsOK = true;
 				}
 			}

@@ -142,7 +142,7 @@ public class BaseLoaderControl : Control
 		BaseMM.big_loading.SetLoadingTitle(LocalLang.GetLang("stat_parse_share_datas"));
 
 		// 等待读取本地化及通用页面
-		yield return Task.Call(LoadDataState.WaitData("ShareAssets"));
+		yield return Task.Call(LoadDataState.WaitData(LoadDataState.ShareAssets));
 
 		// 禁书提示
 		if ((BuilderConfig.area_id == "cn" && !BaseApp.IsMajia && BuilderConfig.ly_name != "dravirix") && !BaseApp.isyushi)
