@@ -400,11 +400,11 @@ public class BaseLoaderControl : Control
 
 				if (!has_load_data && Profiler.enabled)
 				{
-					var pp = Path.Combine(App.GetLocalSavePath(), asm_name);
-					if (File.Exists(pp))
+					var dll_path = Path.Combine(App.GetLocalSavePath(), asm_name);
+					if (File.Exists(dll_path))
 					{
-						Log.LogGameState("load local-profile dll: {0}", pp);
-						var data = File.ReadAllBytes(pp);
+						Log.LogGameState("load local-profile dll: {0}", dll_path);
+						var data = File.ReadAllBytes(dll_path);
 						file.AddData(asm_name, data);
 						has_load_data = true;
 					}
