@@ -679,15 +679,15 @@ public static class BaseApp
     {
         try
         {
-            var tmp = MM.game_loader.model.platform.servlist_url;
+            var list_url = MM.game_loader.model.platform.servlist_url;
             // Swaps the last path segment up to ".php" for the tool path; "a/b/list.php?x=1"
             // becomes "a/b/tools/getCharacterInfo.php?x=1". With no '/' or no ".php" after it,
             // Substring or IndexOf throws and the result is null.
-            var pos1 = tmp.LastIndexOf('/');
-            var pos2 = tmp.IndexOf(".php", pos1);
+            var pos1 = list_url.LastIndexOf('/');
+            var pos2 = list_url.IndexOf(".php", pos1);
 
-            var sb = "tools/getCharacterInfo";
-            var result = tmp.Substring(0, pos1 + 1) + sb + tmp.Substring(pos2);
+            var tool_path = "tools/getCharacterInfo";
+            var result = list_url.Substring(0, pos1 + 1) + tool_path + list_url.Substring(pos2);
             return result;
         }
         catch (Exception ex)
@@ -759,13 +759,13 @@ public static class BaseApp
         var str = fit != null ? fit : dft;
         if (str == null) return false;
 
-        var offsets = str.Split(',');
-        if (offsets.Length < 2) return false;
+        var parts = str.Split(',');
+        if (parts.Length < 2) return false;
 
-        out_path = offsets[0];
-        out_code_ver = offsets[1];
-        if (offsets.Length > 2)
-            out_res_ver = offsets[2];
+        out_path = parts[0];
+        out_code_ver = parts[1];
+        if (parts.Length > 2)
+            out_res_ver = parts[2];
         else
             out_res_ver = "0";
         return true;
