@@ -41,7 +41,7 @@ public class BroadCastPanel : MyPanel2
     /// <summary>
     /// Where the OnLeave handlers park the text when a task is stopped.
     /// </summary>
-    Vector2 hide_shop = new Vector2(-600, 0);
+    Vector2 hide_stop = new Vector2(-600, 0);
     Vector2 show_stop = new Vector2(0, 0);
 
     public BroadCastPanel()
@@ -122,7 +122,7 @@ public class BroadCastPanel : MyPanel2
     {
         Action OnLeave = () =>
         {
-            normalTextRect.anchoredPosition = hide_shop;
+            normalTextRect.anchoredPosition = hide_stop;
             m_normalText.text = "";
             nomalPicRender.SetAlpha(0);
         };
@@ -180,7 +180,7 @@ public class BroadCastPanel : MyPanel2
         {
             ActivePicRender.SetAlpha(0);
             m_ActiveText.text = "";
-            ActiveTextRect.anchoredPosition = hide_shop;
+            ActiveTextRect.anchoredPosition = hide_stop;
         };
         Task.SetLeave(OnLeave);
         // Uses this class's ChangeAlpha, which always drives ActivePicRender.
