@@ -219,8 +219,8 @@ public class ConvertUtils
                     foreach (DictionaryEntry kvp in ht)
                     {
                         object key = Convert.ChangeType(kvp.Key, kt);
-                        object key2 = ChangeType4Hashtable(kvp.Value, vt);
-                        new_ht.Add(key, key2);
+                        object val = ChangeType4Hashtable(kvp.Value, vt);
+                        new_ht.Add(key, val);
                     }
                     return new_ht;
                 }
