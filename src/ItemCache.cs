@@ -101,10 +101,10 @@ public class ItemCache : IItemCache
 
     void AddToCache(UIState state)
     {
-        var go = state.transform;
+        var tr = state.transform;
         // Passing false keeps the item's local position and scale rather than its world pose.
-        go.SetParent(_root, false);
-        go.SetAsLastSibling();
+        tr.SetParent(_root, false);
+        tr.SetAsLastSibling();
 
         // No duplicate check is made, so freeing the same item twice pools it twice.
         _cache_list.Add(state);
@@ -363,16 +363,16 @@ public class ItemCache : IItemCache
 
         sb.AppendFormat("  item by creator:\n");
         // Groups pooled items by creator, ordered first so the keys print in sorted order.
-        var fred = _cache_list.OrderBy(e => e.creator).GroupBy(e => e.creator);
-        foreach (var info in fred)
+        var by_creator = _cache_list.OrderBy(e => e.creator).GroupBy(e => e.creator);
+        foreach (var info in by_creator)
         {
             int cnt = info.Count();
             sb.AppendFormat("    {0}, count:{1}\n", info.Key, cnt);
         }
 
         sb.AppendFormat("  item by proto_id:\n");
-        var fred1 = _cache_list.OrderBy(e => e.proto_id).GroupBy(e => e.proto_id);
-        foreach (var info in fred1)
+        var by_proto_id = _cache_list.OrderBy(e => e.proto_id).GroupBy(e => e.proto_id);
+        foreach (var info in by_proto_id)
         {
             int cnt = info.Count();
             sb.AppendFormat("    {0}, count:{1}\n", info.Key, cnt);
