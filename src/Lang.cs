@@ -48,8 +48,7 @@ public static class Lang {
     string str = null;
     if (_dict.TryGetValue(id, out str)) {
       try {
-        var n = string.Format(str, args);
-        return n;
+        return string.Format(str, args);
       } catch (System.Exception err) {
         // A format error, such as "{1}" with a single argument, is logged here and then falls
         // through to the missing-id log and the braced fallback as well.
