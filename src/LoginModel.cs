@@ -468,7 +468,7 @@ public class LoginModel:Model
 			int versoin = br.ReadInt32();
 			// The file starts with a version number, and only files written with version 4 are
 			// read.
-			if(4 != versoin)
+			if(version_num != versoin)
 			{
 				Log.LogInfo("version not match");
 				return false;
@@ -550,7 +550,7 @@ public class LoginModel:Model
 		MemoryStream ms = new MemoryStream();
 		BinaryWriter bw = new BinaryWriter(ms);
 		//version
-		bw.Write(4);
+		bw.Write(version_num);
 		bw.Write(RoleServerDic.Count);
 		// Entries are written in dictionary enumeration order, which may differ from the order of
 		// RoleServerList.
@@ -577,7 +577,7 @@ public class LoginModel:Model
 	}
 	
     /// <summary>
-    /// Holds the same value as the version literal written at the start of the file and checked
+    /// The version written at the start of the file and checked
     /// when it is loaded.
     /// </summary>
     public const int version_num = 4;
