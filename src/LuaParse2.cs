@@ -263,7 +263,7 @@ public class LuaParse2
     /// </summary>
     object GetNumber()
     {
-        var is_number = false;
+        var is_double = false;
         var start = _idx;
         var idx = start;
         while (idx < _len)
@@ -278,7 +278,7 @@ public class LuaParse2
             if (ch == '.' || ch == 'e')
             {
                 // 102e4
-                is_number = true;
+                is_double = true;
                 ++idx;
                 continue;
             }
@@ -286,7 +286,7 @@ public class LuaParse2
         }
         var str = new string(_buff, start, idx - start);
         _idx = idx;
-        if (is_number) return double.Parse(str, CultureInfo.InvariantCulture);
+        if (is_double) return double.Parse(str, CultureInfo.InvariantCulture);
         return int.Parse(str);
     }
 
