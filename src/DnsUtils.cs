@@ -10,7 +10,7 @@ public static class DnsUtils
     public static string GetDomainFromUrl(string url) { //from http://xxx.xxx.xx.x:8080:80 , result: xxx.xxx.xx.x
         // The look-behind starts after "://" and stops at ':' or '/', dropping port and path.
         Match m = Regex.Match(url, @"(?<=://)[-_a-zA-Z\.0-9]+");
-		return m.Success ? m.Value.ToString() : null;
+		return m.Success ? m.Value : null;
     }
     
     public static string GetIpsFromUrl(string url) {
