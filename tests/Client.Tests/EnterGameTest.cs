@@ -128,6 +128,7 @@ public class EnterGameTest
         using (var http = new HttpClient())
             Assert.Contains("\"err_id\":0", http.PostAsync("http://127.0.0.1:" + run.Port + "/login", new FormUrlEncodedContent(form)).Result.Content.ReadAsStringAsync().Result);
         Until(run, "text \"Your account signed in on another device. Tap to sign in again.\"");
+        run.Send("wait 3");
         run.Send("click content");
         Assert.True(run.WaitFor("Restart, type:Reconnect"), run.Log);
         Assert.True(run.WaitFor("GamePlugins started, account:alice, server:Harbor(s2)"), run.Log);
